@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Brinonor.OilHunt2
+{
+  public class UIBackButton : MonoBehaviour
+  {
+    /// <summary>
+    /// Enabled back buttons are stacked, and only the most recently enabled one reacts to Escape.
+    /// </summary>
+    private static readonly Stack<UIBackButton> stack = new Stack<UIBackButton>();
+    [SerializeField]
+    protected UnityEvent action;
+    private Button target;
+
+    private void Start()
+    {
+      this.target = ((Component) this).GetComponent<Button>();
+    }
+
+    private void OnEnable()
+    {
+      UIBackButton.stack.Push(this);
+    }
+
+    private void OnDisable()
+    {
+      // Pops whatever is on top, so buttons must be disabled in reverse order of enabling.
+      UIBackButton.stack.Pop();
+    }
+
+    protected void Execute()
+    {
+      // Runs its own action first, then the button's click.
+      if (this.action != null)
+        this.action.Invoke();
+      if (!((Object) this.target != (Object) null))
+        return;
+      ((UnityEvent) this.target.onClick).Invoke();
+    }
+
+    private void Update()
+    {
+      if (!Input.GetKeyDown(KeyCode.Escape) || UIBackButton.stack.Peek() != this)
+        return;
+      this.Execute();
+    }
+  }
+}

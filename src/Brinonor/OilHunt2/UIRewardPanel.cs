@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+using UnityToolbag.TextSource;
+using DG.Tweening;
+
+namespace Brinonor.OilHunt2
+{
+	/// <summary>
+	/// Reward dialog that runs its callback once when hidden.
+	/// </summary>
+	public class UIRewardPanel : UIPanel
+	{
+		[SerializeField] protected TextMeshProUGUI labelMain;
+		[SerializeField] protected TextMeshProUGUI labelCount;
+
+		Action closeCallback;
+
+		public void ShowReward(string txtMain, string txtCount, Action callback)
+		{
+			this.closeCallback = callback;
+			this.labelMain.text = txtMain;
+			this.labelCount.text = txtCount;
+			ShowPanel(true);
+		}
+
+		public override void ShowPanel(bool show)
+		{
+			base.ShowPanel(show);
+			// The callback is cleared after running, so hiding again does not repeat it.
+			if (!show)
+				if (closeCallback != null)
+				{
+					closeCallback();
+					closeCallback = null;
+				}
+		}
+	}
+}
