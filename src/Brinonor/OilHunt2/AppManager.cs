@@ -150,6 +150,7 @@ namespace Brinonor.OilHunt2
 			if (_instance == null)
 			{
 				_instance = this;
+				DontDestroyOnLoad(gameObject);
 				StartApp(null);
 			}
 		}
@@ -245,7 +246,7 @@ namespace Brinonor.OilHunt2
 			}
 		}
 
-		public T GetParameter<T>(string key, T defaultVal)
+		public T GetParameter<T>(string key, T defaultVal = default(T))
 		{
 			object val;
 

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Brinonor.OilHunt2.Stats;
-using Brinonor.OilHunt2.UI;
 using UnityToolbag;
 using UnityToolbag.TextSource;
 using SpineExtensions;

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityToolbag;
+using TextSource = UnityToolbag.TextSource;
 
 namespace Brinonor.OilHunt2
 {

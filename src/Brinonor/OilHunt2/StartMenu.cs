@@ -422,7 +422,7 @@ namespace Brinonor.OilHunt2
 							{
 								ship.AttachPlayer(playerT, smooth: false);
 								ship.PlayMonsterRide(false);
-								player.ExecuteAnim(0, new [] { player.anims.balloonDismount, player.anims.idleNoPipe }, loop: false);
+								player.ExecuteAnim(0, new [] { player.anims.balloonDismount, player.anims.idleNoPipe });
 							} )
 							.Append(
 								playerT.DOMove(shipTarget, animSettings.detachSnapTime)
@@ -534,7 +534,7 @@ namespace Brinonor.OilHunt2
 					{
 						playerT.SetParent(shipT);
 						playerT.localPosition = Vector3.zero;
-						player.ExecuteAnim(0, new [] { player.anims.balloonJump, player.anims.balloonHang }, loop: false);
+						player.ExecuteAnim(0, new [] { player.anims.balloonJump, player.anims.balloonHang });
 						ship.PlayMonsterRide(true);
 
 						// The smooth attach is delayed by attachDelay so the jump animation plays

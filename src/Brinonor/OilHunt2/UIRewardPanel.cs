@@ -17,7 +17,7 @@ namespace Brinonor.OilHunt2
 
 		Action closeCallback;
 
-		public void ShowReward(string txtMain, string txtCount, Action callback)
+		public void ShowReward(string txtMain, string txtCount, Action callback = null)
 		{
 			this.closeCallback = callback;
 			this.labelMain.text = txtMain;

@@ -38,7 +38,7 @@ namespace Brinonor.OilHunt2.Save
 				onReady();
 		}
 
-		public IObservable<Unit> Initialize()
+		public UniRx.IObservable<Unit> Initialize()
 		{
 			return Observable.FromCoroutine(InitAdapter);
 		}

@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 
 using UniRx;
 using System.Collections;

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Extension;
 using UnityToolbag;
+using TextSource = UnityToolbag.TextSource;
 
 namespace Brinonor.OilHunt2.Store
 {

@@ -34,7 +34,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 
 		// IAdProvider implementation
 
-		public IObservable<Unit> Initialize()
+		public UniRx.IObservable<Unit> Initialize()
 		{
 			return Observable.FromCoroutine( this.InitProvider );
 		}
@@ -78,12 +78,12 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 			protected set;
 		}
 
-		public IObservable<AdStatus>			LoadAd( AdType adType )
+		public UniRx.IObservable<AdStatus>			LoadAd( AdType adType )
 		{
 			return Observable.FromCoroutine<AdStatus>( observer => this.LoadAdTask( observer, adType ) );
 		}
 
-		private Collections.IEnumerator			LoadAdTask( IObserver<AdStatus> observer, AdType adType )
+		private Collections.IEnumerator			LoadAdTask( UniRx.IObserver<AdStatus> observer, AdType adType )
 		{
 			// Check for already preloading
 			if( this.adsStatus[ adType ] == Ads.AdStatus.Preloading )
@@ -172,12 +172,12 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 			return Ads.AdStatus.NotReady;
 		}
 
-		public IObservable<AdResult>		ShowAd( AdType adType )
+		public UniRx.IObservable<AdResult>		ShowAd( AdType adType )
 		{
 			return Observable.FromCoroutine<AdResult>( observer => ShowAdTask( observer, adType ) );
 		}
 
-		public Collections.IEnumerator		ShowAdTask( IObserver<AdResult> observer, AdType adType )
+		public Collections.IEnumerator		ShowAdTask( UniRx.IObserver<AdResult> observer, AdType adType )
 		{
 			AdStatus status;
 

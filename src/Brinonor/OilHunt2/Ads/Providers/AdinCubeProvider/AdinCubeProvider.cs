@@ -119,11 +119,11 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
 
         public ProviderStatus Status { get; private set; }
 
-        public IObservable<AdStatus> LoadAd(AdType adType)
+        public UniRx.IObservable<AdStatus> LoadAd(AdType adType)
         {
             return Observable.FromCoroutine<AdStatus>((observer) => LoadAdCR(adType, observer));
         }
-        private IEnumerator LoadAdCR(AdType adType, IObserver<AdStatus> observer)
+        private IEnumerator LoadAdCR(AdType adType, UniRx.IObserver<AdStatus> observer)
         {
             if (Status != ProviderStatus.Ready)
             {
@@ -181,12 +181,12 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
             }
         }
 
-        public IObservable<AdResult> ShowAd(AdType adType)
+        public UniRx.IObservable<AdResult> ShowAd(AdType adType)
         {
             return Observable.FromCoroutine<AdResult>((observer) => ShowAdCR(adType, observer));
         }
 
-        private IEnumerator ShowAdCR(AdType adType, IObserver<AdResult> observer)
+        private IEnumerator ShowAdCR(AdType adType, UniRx.IObserver<AdResult> observer)
         {
             if (Status != ProviderStatus.Ready)
             {

@@ -1,0 +1,95 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using TMPro;
+
+namespace Example
+{
+	/// <summary>
+	/// The start: does the engine's part. Registers the prefabs and scenes, loads the first scene,
+	/// then runs the commands read from standard input, one a line.
+	/// </summary>
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Builders.Register();
+			SceneManager.LoadScene(args.Length > 0 ? args[0] : "Boot");
+			EngineLoop.Frame();
+
+			string line;
+			while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				Run(line.Trim());
+			}
+			return 0;
+		}
+
+		static void Run(string line)
+		{
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				return;
+			}
+
+			switch (words[0])
+			{
+			case "frames":
+				int count = int.Parse(words[1], CultureInfo.InvariantCulture);
+				for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+				{
+					EngineLoop.Frame();
+				}
+				break;
+			case "touch":
+				Input.TouchDown(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+				break;
+			case "release":
+				Input.ReleaseAll();
+				break;
+			case "click":
+				Button button = Builders.Find(line.Substring(6).Trim())?.GetComponent<Button>();
+				if (button == null)
+				{
+					Console.WriteLine("No button at " + line.Substring(6).Trim());
+				}
+				else
+				{
+					button.Click();
+				}
+				break;
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+				break;
+			case "screen":
+				PrintScreen();
+				break;
+			case "quit":
+				Application.Quit();
+				break;
+			default:
+				Console.WriteLine("Unknown command: " + words[0]);
+				break;
+			}
+		}
+
+		static void PrintScreen()
+		{
+			foreach (GameObject root in EngineLoop.SceneRoots().ToList())
+			{
+				foreach (TMP_Text text in root.GetComponentsInChildren<TMP_Text>(false))
+				{
+					Console.WriteLine("text   " + Builders.PathOf(text.transform) + ": " + text.text);
+				}
+				foreach (Button button in root.GetComponentsInChildren<Button>(false))
+				{
+					Console.WriteLine("button " + Builders.PathOf(button.transform));
+				}
+			}
+		}
+	}
+}

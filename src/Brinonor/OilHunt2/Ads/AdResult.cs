@@ -1,0 +1,9 @@
+namespace Brinonor.OilHunt2.Ads
+{
+	public enum AdResult
+	{
+		Closed,
+		Rewarded,
+		Failed
+	}
+}

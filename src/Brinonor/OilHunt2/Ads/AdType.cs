@@ -1,0 +1,9 @@
+namespace Brinonor.OilHunt2.Ads
+{
+	public enum AdType
+	{
+		BootAd,
+		Interstitial,
+		Continue
+	}
+}

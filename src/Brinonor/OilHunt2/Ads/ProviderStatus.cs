@@ -1,0 +1,10 @@
+namespace Brinonor.OilHunt2.Ads
+{
+	public enum ProviderStatus
+	{
+		NotInitialized,
+		Initializing,
+		Ready,
+		Failed
+	}
+}

@@ -1,0 +1,11 @@
+namespace Brinonor.OilHunt2
+{
+	public enum GamePhase
+	{
+		None,
+		OilDig,
+		OilCatch,
+		OilRun,
+		GameOver
+	}
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Brinonor.OilHunt2
+{
+	/// <summary>
+	/// A level piece prefab; its oil caves are the OilCaveData components under it.
+	/// </summary>
+	public class LevelBlock : MonoBehaviour
+	{
+		public IEnumerable<OilCaveData> OilCaves
+		{
+			get { return GetComponentsInChildren<OilCaveData>(true); }
+		}
+	}
+}

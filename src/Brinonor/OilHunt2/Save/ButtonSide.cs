@@ -1,0 +1,9 @@
+namespace Brinonor.OilHunt2.Save
+{
+	public enum ButtonSide
+	{
+		NoSide,
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,6 @@
+namespace Brinonor.OilHunt2
+{
+	public class UIPause : UIPanel
+	{
+	}
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine.UI (graphics, texts, layout), not the real engine: nothing is drawn, values are kept.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		public Color color { get; set; } = Color.white;
+
+		public RectTransform rectTransform
+		{
+			get { return GetComponent<RectTransform>(); }
+		}
+
+		public virtual void SetNativeSize()
+		{
+		}
+
+		[Obsolete]
+		protected virtual void OnFillVBO(List<UIVertex> vbo)
+		{
+		}
+
+		[Obsolete]
+		protected virtual void OnPopulateMesh(Mesh m)
+		{
+		}
+
+		protected virtual void OnPopulateMesh(VertexHelper vh)
+		{
+		}
+	}
+
+	public class VertexHelper
+	{
+		public void Clear()
+		{
+		}
+	}
+
+	public class Image : Graphic
+	{
+		private float fill = 1f;
+
+		public Sprite sprite { get; set; }
+
+		public float fillAmount
+		{
+			get { return fill; }
+			set { fill = Mathf.Clamp01(value); }
+		}
+	}
+
+	public class Text : Graphic
+	{
+		public string text { get; set; } = string.Empty;
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
+	{
+		public float spacing { get; set; }
+	}
+
+	public static class LayoutRebuilder
+	{
+		// Nothing is laid out: positions of UI children are not computed by the stand-in.
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+		{
+		}
+	}
+}
