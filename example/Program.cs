@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
+using UnityToolbag;
 
 namespace Example
 {
@@ -52,7 +53,7 @@ namespace Example
 				Input.ReleaseAll();
 				break;
 			case "click":
-				Button button = Builders.Find(line.Substring(6).Trim())?.GetComponent<Button>();
+				Button button = line.Substring(6).Trim().FindByScenePath()?.GetComponent<Button>();
 				if (button == null)
 				{
 					Console.WriteLine("No button at " + line.Substring(6).Trim());
@@ -82,6 +83,10 @@ namespace Example
 			foreach (GameObject root in EngineLoop.SceneRoots().ToList())
 			{
 				foreach (TMP_Text text in root.GetComponentsInChildren<TMP_Text>(false))
+				{
+					Console.WriteLine("text   " + Builders.PathOf(text.transform) + ": " + text.text);
+				}
+				foreach (Text text in root.GetComponentsInChildren<Text>(false))
 				{
 					Console.WriteLine("text   " + Builders.PathOf(text.transform) + ": " + text.text);
 				}
