@@ -40,18 +40,38 @@ namespace UniRx
 
 namespace UniRx.Triggers
 {
-	// Pointer presses never reach UI objects in the stand-in engine, so these only end with
-	// their subscriber.
 	public static class ObservableTriggerExtensions
 	{
 		public static IObservable<PointerEventData> OnPointerDownAsObservable(this UIBehaviour component)
 		{
-			return new Subject<PointerEventData>();
+			return Trigger(component).down;
 		}
 
 		public static IObservable<PointerEventData> OnPointerUpAsObservable(this UIBehaviour component)
 		{
-			return new Subject<PointerEventData>();
+			return Trigger(component).up;
+		}
+
+		static ObservablePointerTrigger Trigger(Component component)
+		{
+			return component.GetComponent<ObservablePointerTrigger>() ?? component.gameObject.AddComponent<ObservablePointerTrigger>();
+		}
+	}
+
+	// Added to the object, as UniRx's trigger components are: it hears the pointer presses the UI sends it.
+	public class ObservablePointerTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+	{
+		internal readonly Subject<PointerEventData> down = new Subject<PointerEventData>();
+		internal readonly Subject<PointerEventData> up = new Subject<PointerEventData>();
+
+		void IPointerDownHandler.OnPointerDown(PointerEventData eventData)
+		{
+			down.OnNext(eventData);
+		}
+
+		void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
+		{
+			up.OnNext(eventData);
 		}
 	}
 }

@@ -60,6 +60,14 @@ namespace UnityEngine
 					l.Value();
 				}
 			OnTick?.Invoke();
+			// Rendering: UI graphics build their meshes, scripts on enabled cameras get OnPreRender.
+			foreach (Component c in components.ToArray())
+				if (c is UI.Graphic g && g.enabledSent)
+					g.Rebuild();
+				else if (c is Camera && c.enabledSent)
+					foreach (Component s in c.go.components.ToArray())
+						if (s is MonoBehaviour && s.enabledSent)
+							Send(s, "OnPreRender");
 			foreach (Coroutine co in coroutines.ToArray())
 				if (!co.done && co.wait is WaitForEndOfFrame)
 					co.Step();

@@ -9,9 +9,12 @@ namespace UnityEngine
 		public int sortingLayerID { get; set; }
 		public Material material { get; set; }
 		public Bounds bounds { get; set; }
+		// Stand-in only: the block last set.
+		public MaterialPropertyBlock propertyBlock { get; private set; }
 
 		public void SetPropertyBlock(MaterialPropertyBlock properties)
 		{
+			propertyBlock = properties;
 		}
 	}
 
@@ -31,8 +34,11 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
+		public Vector3[] vertices { get; private set; }
+
 		public void SetVertices(List<Vector3> inVertices)
 		{
+			vertices = inVertices.ToArray();
 		}
 
 		public void SetUVs(int channel, List<Vector2> uvs)
@@ -68,20 +74,42 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
+		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
 		public void SetColor(string name, Color value)
 		{
+			values[name] = value;
 		}
 
 		public void SetVector(string name, Vector4 value)
 		{
+			values[name] = value;
+		}
+
+		public Color GetColor(string name)
+		{
+			return values.TryGetValue(name, out object value) ? (Color)value : default(Color);
+		}
+
+		public Vector4 GetVector(string name)
+		{
+			return values.TryGetValue(name, out object value) ? (Vector4)value : default(Vector4);
 		}
 	}
 
 	public class MaterialPropertyBlock
 	{
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
 		public void SetTexture(string name, Texture value)
 		{
+			textures[name] = value;
+		}
+
+		public Texture GetTexture(string name)
+		{
+			textures.TryGetValue(name, out Texture value);
+			return value;
 		}
 	}
 
@@ -139,19 +167,46 @@ namespace UnityEngine
 	{
 	}
 
-	// No states are played: triggers and parameters are not acted on.
+	// No clips are played: a trigger enters the state it leads to, whose behaviours get OnStateEnter, then
+	// OnStateUpdate once a frame whatever the speed, as in the engine.
 	public class Animator : Behaviour
 	{
+		// Stand-in only: what the controller asset holds, its float parameters and, by the trigger that
+		// leads to each state, that state's behaviours.
+		public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+		public readonly Dictionary<string, StateMachineBehaviour[]> states = new Dictionary<string, StateMachineBehaviour[]>();
+		StateMachineBehaviour[] current;
+		string trigger;
+
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
 
 		public void SetTrigger(string name)
 		{
+			trigger = name;
 		}
 
 		public float GetFloat(string name)
 		{
-			return 0f;
+			parameters.TryGetValue(name, out float value);
+			return value;
+		}
+
+		// Sent by the engine loop each frame, as to the game's behaviours.
+		void Update()
+		{
+			if (trigger != null && states.TryGetValue(trigger, out StateMachineBehaviour[] next))
+			{
+				trigger = null;
+				current = next;
+				foreach (StateMachineBehaviour b in current)
+					b.OnStateEnter(this, new AnimatorStateInfo(), 0);
+			}
+			else if (current != null)
+			{
+				foreach (StateMachineBehaviour b in current)
+					b.OnStateUpdate(this, new AnimatorStateInfo(), 0);
+			}
 		}
 	}
 

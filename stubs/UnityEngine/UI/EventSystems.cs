@@ -10,4 +10,14 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData
 	{
 	}
+
+	public interface IPointerDownHandler
+	{
+		void OnPointerDown(PointerEventData eventData);
+	}
+
+	public interface IPointerUpHandler
+	{
+		void OnPointerUp(PointerEventData eventData);
+	}
 }

@@ -9,6 +9,15 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
+		// Stand-in only: the vertices of the mesh built for the last frame.
+		public int vertexCount { get; private set; }
+
+		internal void Rebuild()
+		{
+			var vh = new VertexHelper();
+			OnPopulateMesh(vh);
+			vertexCount = vh.currentVertCount;
+		}
 
 		public RectTransform rectTransform
 		{
@@ -29,15 +38,20 @@ namespace UnityEngine.UI
 		{
 		}
 
+		// As the engine's: a quad over the rect.
 		protected virtual void OnPopulateMesh(VertexHelper vh)
 		{
+			vh.currentVertCount = 4;
 		}
 	}
 
 	public class VertexHelper
 	{
+		public int currentVertCount { get; internal set; }
+
 		public void Clear()
 		{
+			currentVertCount = 0;
 		}
 	}
 

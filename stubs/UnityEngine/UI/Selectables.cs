@@ -32,11 +32,15 @@ namespace UnityEngine.UI
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-		// Stand-in only: a tap on the button, as the host and tests give it.
+		// Stand-in only: a tap on the button, as the host and tests give it: pointer down, up, then click.
 		public void Click()
 		{
-			if (gameObject.activeInHierarchy && enabled && IsInteractableInGroups())
-				onClick.Invoke();
+			if (!gameObject.activeInHierarchy || !enabled || !IsInteractableInGroups())
+				return;
+			var data = new PointerEventData();
+			GetComponent<IPointerDownHandler>()?.OnPointerDown(data);
+			GetComponent<IPointerUpHandler>()?.OnPointerUp(data);
+			onClick.Invoke();
 		}
 	}
 
