@@ -1,4 +1,4 @@
-// Stand-in for the AdinCube SDK (global namespace), not the real SDK: interstitials are cached a frame after the app key is set (and again after each close), rewarded ads a frame after Fetch; shows close a few frames later.
+// Stand-in for the AdinCube SDK (global namespace), not the real SDK: interstitials are cached a frame after the app key is set (and again after each close), rewarded ads a frame after Fetch; shows close a few frames later. A test may make the next load fail or the next rewarded ad close without its reward.
 using System;
 using UnityEngine;
 
@@ -6,9 +6,19 @@ public static class AdinCube
 {
 	static bool interstitialReady, rewardedReady;
 
+	// Stand-in only: the knobs a test sets; each is consumed by the next load or rewarded show.
+	public static bool FailNextLoad, SkipNextReward;
+
 	static AdinCube()
 	{
-		EngineLoop.OnReset += () => interstitialReady = rewardedReady = false;
+		EngineLoop.OnReset += () => interstitialReady = rewardedReady = FailNextLoad = SkipNextReward = false;
+	}
+
+	static bool Consume(ref bool knob)
+	{
+		bool was = knob;
+		knob = false;
+		return was;
 	}
 
 	public static void SetAndroidAppKey(string appKey)
@@ -24,6 +34,8 @@ public static class AdinCube
 	{
 		public static void Init()
 		{
+			if (Consume(ref FailNextLoad))
+				return;
 			EngineLoop.Later(1, () =>
 			{
 				interstitialReady = true;
@@ -52,6 +64,11 @@ public static class AdinCube
 	{
 		public static void Fetch()
 		{
+			if (Consume(ref FailNextLoad))
+			{
+				EngineLoop.Later(1, () => AdinCubeRewardedEventManager.RaiseFetchError("no fill"));
+				return;
+			}
 			EngineLoop.Later(1, () =>
 			{
 				rewardedReady = true;
@@ -68,7 +85,8 @@ public static class AdinCube
 		{
 			rewardedReady = false;
 			EngineLoop.Later(1, () => AdinCubeRewardedEventManager.Raise(1));
-			EngineLoop.Later(2, () => AdinCubeRewardedEventManager.Raise(2));
+			if (!Consume(ref SkipNextReward))
+				EngineLoop.Later(2, () => AdinCubeRewardedEventManager.Raise(2));
 			EngineLoop.Later(3, () => AdinCubeRewardedEventManager.Raise(3));
 		}
 	}
@@ -106,5 +124,10 @@ public static class AdinCubeRewardedEventManager
 	internal static void Raise(int step)
 	{
 		(step == 0 ? OnAdFetched : step == 1 ? OnAdShown : step == 2 ? OnAdCompleted : OnAdHidden)?.Invoke();
+	}
+
+	internal static void RaiseFetchError(string error)
+	{
+		OnFetchError?.Invoke(error);
 	}
 }

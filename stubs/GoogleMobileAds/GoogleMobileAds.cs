@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api), not the real SDK: every ad loads a frame after the request, and shows and closes over the next frames.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api), not the real SDK: every ad loads a frame after the request, and shows and closes over the next frames. A test may make the next load fail or the next rewarded ad close without its reward.
 using System;
 using UnityEngine;
 
@@ -26,8 +26,23 @@ namespace GoogleMobileAds.Api
 
 	public static class MobileAds
 	{
+		// Stand-in only: the knobs a test sets; each is consumed by the next load or rewarded show.
+		public static bool FailNextLoad, SkipNextReward;
+
+		static MobileAds()
+		{
+			EngineLoop.OnReset += () => FailNextLoad = SkipNextReward = false;
+		}
+
 		public static void Initialize(string appId)
 		{
+		}
+
+		internal static bool Consume(ref bool knob)
+		{
+			bool was = knob;
+			knob = false;
+			return was;
 		}
 	}
 
@@ -44,8 +59,14 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
+			bool fail = MobileAds.Consume(ref MobileAds.FailNextLoad);
 			EngineLoop.Later(1, () =>
 			{
+				if (fail)
+				{
+					OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+					return;
+				}
 				loaded = true;
 				OnAdLoaded?.Invoke(this, EventArgs.Empty);
 			});
@@ -85,8 +106,14 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
+			bool fail = MobileAds.Consume(ref MobileAds.FailNextLoad);
 			EngineLoop.Later(1, () =>
 			{
+				if (fail)
+				{
+					OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+					return;
+				}
 				loaded = true;
 				OnAdLoaded?.Invoke(this, EventArgs.Empty);
 			});
@@ -102,7 +129,8 @@ namespace GoogleMobileAds.Api
 			loaded = false;
 			EngineLoop.Later(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
 			EngineLoop.Later(2, () => OnAdStarted?.Invoke(this, EventArgs.Empty));
-			EngineLoop.Later(3, () => OnAdRewarded?.Invoke(this, new Reward()));
+			if (!MobileAds.Consume(ref MobileAds.SkipNextReward))
+				EngineLoop.Later(3, () => OnAdRewarded?.Invoke(this, new Reward()));
 			EngineLoop.Later(4, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
 		}
 	}

@@ -115,6 +115,14 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
             }
             adStatus[AdType.BootAd] = Brinonor.OilHunt2.Ads.AdStatus.Ready;
         }
+        private void HandleBootClosed(object sender, EventArgs eventArgs)
+        {
+            if (bootAd != null)
+            {
+                bootAd.OnAdClosed -= HandleBootClosed;
+            }
+            adStatus[AdType.BootAd] = Brinonor.OilHunt2.Ads.AdStatus.Closed;
+        }
 
 
         public ProviderStatus Status { get; private set; }
@@ -137,6 +145,7 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
 				case AdType.BootAd:
 					bootAd = new InterstitialAd(settings.BootAd);
 					bootAd.OnAdLoaded += HandleBootCached;
+					bootAd.OnAdClosed += HandleBootClosed;
 					bootAd.LoadAd(new AdRequest.Builder().Build());
 					break;
 				case AdType.Interstitial:
