@@ -5,6 +5,7 @@ namespace HedgehogTeam.EasyTouch
 {
 	public class Gesture
 	{
+		public Vector2 position;
 	}
 
 	public class EasyTouch
@@ -36,9 +37,12 @@ namespace HedgehogTeam.EasyTouch
 			int started = Input.Fingers.Count + Input.Released.Count - down;
 			int released = Input.Released.Count;
 			down = Input.Fingers.Count;
-			for (int i = 0; i < started; i++)
+			// The new fingers are the last ones put down, lifted or not.
+			var all = new System.Collections.Generic.List<Vector2>(Input.Released);
+			all.AddRange(Input.Fingers);
+			for (int i = all.Count - started; i < all.Count; i++)
 			{
-				On_TouchStart?.Invoke(new Gesture());
+				On_TouchStart?.Invoke(new Gesture { position = all[i] });
 			}
 			for (int i = 0; i < released; i++)
 			{

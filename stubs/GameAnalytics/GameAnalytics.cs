@@ -15,6 +15,8 @@ namespace GameAnalyticsSDK
 
 	public enum GAProgressionStatus
 	{
+		Complete,
+		Fail
 	}
 
 	public class GameAnalytics : MonoBehaviour

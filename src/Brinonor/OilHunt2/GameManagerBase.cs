@@ -3,6 +3,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
 using DarkTonic.MasterAudio;
+using DG.Tweening;
+using GameAnalyticsSDK;
+using HedgehogTeam.EasyTouch;
 
 namespace Brinonor.OilHunt2
 {
@@ -41,6 +44,11 @@ namespace Brinonor.OilHunt2
 		public float TouchLastTime { get; protected set; }
 		public bool IsTouching { get; protected set; }
 
+		/// <summary>
+		/// Raised when the level ends, with whether the player lost.
+		/// </summary>
+		public event System.Action<bool> OnGameEnd;
+
 		[SerializeField]
 		protected LevelData level;
 
@@ -52,6 +60,12 @@ namespace Brinonor.OilHunt2
 
 		[SerializeField]
 		protected GameUI ui;
+
+		[SerializeField]
+		protected PlaylistController music;
+
+		[SerializeField]
+		protected PlaylistController worldSounds;
 
 		protected GameSettings settings;
 		protected OverworldSettings worldSettings;
@@ -83,6 +97,12 @@ namespace Brinonor.OilHunt2
 
 		protected DigResult digResult;
 
+		OverworldSettings.WorldData world;
+		LevelPanner refPanner;
+		Vector2 touchPos;
+		float catchTime;
+		float oilSprayed;
+
 		protected float CameraForwardRatio { get; set; }
 		protected GamePhase Phase { get; set; }
 		protected bool GameLose { get; set; }
@@ -100,10 +120,236 @@ namespace Brinonor.OilHunt2
 			{
 				Instance = null;
 			}
+			EasyTouch.On_TouchStart -= HandleTouchStart;
+			EasyTouch.On_TouchUp -= HandleTouchUp;
+		}
+
+		void Start()
+		{
+			EasyTouch.On_TouchStart += HandleTouchStart;
+			EasyTouch.On_TouchUp += HandleTouchUp;
+			AppManager.Initialize(Setup);
+		}
+
+		void HandleTouchStart(Gesture gesture)
+		{
+			IsTouching = true;
+			touchPos = gesture.position;
+		}
+
+		void HandleTouchUp(Gesture gesture)
+		{
+			IsTouching = false;
+		}
+
+		void Update()
+		{
+			if (!gameReady || gamePaused.Value)
+			{
+				return;
+			}
+			if (IsTouching)
+			{
+				TouchLastTime = Time.time;
+			}
+			if (Phase == GamePhase.OilRun || Phase == GamePhase.OilCatch)
+			{
+				MovePlayer();
+			}
+			if (Phase == GamePhase.OilCatch)
+			{
+				CatchOil();
+			}
+
+			// The camera leads the player by a share of half the view width, growing with speed.
+			float halfWidth = gameCamera.orthographicSize * gameCamera.pixelWidth / gameCamera.pixelHeight;
+			float camX = gameCamera.transform.position.x;
+			float targetX = playerT.position.x + player.MoveSpeed / settings.movement.moveSpeed * CameraForwardRatio * halfWidth;
+			LevelPanner.PanAll(camX - Mathf.SmoothDamp(camX, targetX, ref camVelocity, settings.movement.camSmoothMax), gameCamera);
+		}
+
+		/// <summary>
+		/// A finger beyond the dead zone from the screen centre (or the player) accelerates toward
+		/// its side; without one the player brakes to a stop.
+		/// </summary>
+		void MovePlayer()
+		{
+			GameSettings.MovementSettings move = settings.movement;
+			float input = 0;
+			if (IsTouching)
+			{
+				float dx = gameCamera.ScreenToWorldPoint(touchPos).x;
+				dx -= move.refScreenCenter ? gameCamera.transform.position.x : playerT.position.x;
+				if (Mathf.Abs(dx) > move.movementDeadZone)
+				{
+					input = dx > 0 ? move.accelerateSpeed : -move.accelerateSpeed;
+				}
+			}
+			bool isStopping = input == 0;
+			if (isStopping)
+			{
+				input = player.MoveSpeed > 0 ? -move.decelerateSpeed : player.MoveSpeed < 0 ? move.decelerateSpeed : 0;
+			}
+			player.Move(input, 1f, isStopping);
+		}
+
+		/// <summary>
+		/// The dug oil sprays for minimumTime plus one second per oilDurationUnit of oil.
+		/// </summary>
+		float SprayTime
+		{
+			get { return settings.oilCatch.minimumTime + digResult.oilAmount / settings.oilCatch.oilDurationUnit; }
+		}
+
+		/// <summary>
+		/// The oil sprays evenly; the player swallows what sprays while its target is within
+		/// catchZoneRadius of the pipe.
+		/// </summary>
+		void CatchOil()
+		{
+			GameSettings.OilCatchSettings oilCatch = settings.oilCatch;
+			float sprayTime = SprayTime;
+			catchTime += Time.deltaTime;
+			float oil = Mathf.Min(digResult.oilAmount * Time.deltaTime / sprayTime, digResult.oilAmount - oilSprayed);
+			oilSprayed += oil;
+			if (oil > 0 && Mathf.Abs(player.TargetCenter.x - digResult.spawnPos.x) <= oilCatch.catchZoneRadius)
+			{
+				playerOilCollected.Value += oil;
+				playerEnergy.Value += oil * oilCatch.oilEnergyMultiplier;
+				OnConsumeOil();
+				ProcessEnergyRatio();
+			}
+			if (catchTime < sprayTime + oilCatch.cooldown)
+			{
+				return;
+			}
+
+			bool didWin = EvaluateDidWin();
+			SetPhase(didWin ? GamePhase.None : GamePhase.OilRun);
+			if (didWin)
+			{
+				gameReady = false;
+				EndLevel(false);
+			}
+		}
+
+		/// <summary>
+		/// Runs the teardown of the current phase, which may change the next one, then its setup.
+		/// </summary>
+		protected void SetPhase(GamePhase next)
+		{
+			switch (Phase)
+			{
+			case GamePhase.OilRun:
+				UI.CaveRun.ShowButtons(false);
+				next = TeardownOilRun(next);
+				break;
+			case GamePhase.OilDig:
+				next = TeardownOilDig(next);
+				break;
+			case GamePhase.OilCatch:
+				next = TeardownOilCatch(next);
+				break;
+			}
+
+			Phase = next;
+			switch (next)
+			{
+			case GamePhase.OilRun:
+				SetupOilRun();
+				UI.CaveRun.ShowButtons(true);
+				break;
+			case GamePhase.OilDig:
+				SetupOilDig();
+				DropPipe();
+				break;
+			case GamePhase.OilCatch:
+				catchTime = 0;
+				oilSprayed = 0;
+				SetupOilCatch();
+				break;
+			case GamePhase.GameOver:
+				PlayGameOverSound();
+				Observable.FromCoroutine<bool>(PlayerAskContinue)
+					.TakeUntilDestroy(this)
+					.Subscribe(HandleContinue);
+				break;
+			}
+		}
+
+		void HandleContinue(bool doContinue)
+		{
+			if (doContinue)
+			{
+				// A missed dig is resumed from the run it started in.
+				if (DigPipe != null) { DigPipe.AnimateAlpha(0, settings.caves.pipeFadeTime); }
+				SetPhase(PlayerContinue(GamePhase.OilRun));
+				return;
+			}
+			GameLose = true;
+			gameReady = false;
+			EndLevel(true);
+		}
+
+		/// <summary>
+		/// The pipe button: digs where the player stands.
+		/// </summary>
+		public void Dig()
+		{
+			if (gameReady && !gamePaused.Value && Phase == GamePhase.OilRun)
+			{
+				SetPhase(GamePhase.OilDig);
+			}
+		}
+
+		/// <summary>
+		/// The pipe drops from the player's pipe spawn until it stands pipeFloorHeight out of the
+		/// ground; a cave at its tip gives up its oil, a miss ends the game.
+		/// </summary>
+		void DropPipe()
+		{
+			player.SetAnim(0, player.anims.pipeDrop, false);
+			player.AddAnim(0, player.anims.idleNoPipe, true);
+			DigPipe = Instantiate(settings.prefabs.pipe);
+			DigPipe.transform.position = player.PipeSpawn.position;
+			DigPipe.Drop(playerT.position.y, settings.caves).OnComplete(() =>
+			{
+				Vector2 hitpos;
+				OilCaveData cave = RaycastOilCave(DigPipe.transform.position, out hitpos);
+				if (cave == null)
+				{
+					DOTween.Sequence()
+						.AppendInterval(settings.caves.missPaddingTime)
+						.AppendCallback(() => SetPhase(GamePhase.GameOver));
+					return;
+				}
+
+				digResult = new DigResult
+				{
+					cave = cave,
+					spawnPos = DigPipe.Top,
+					oilAmount = cave.Amount,
+					startLevel = cave.Level
+				};
+				cave.SetOilAmountLevel(0, 0);
+				cave.View.AnimateOilLevel(hitpos, 0, SprayTime, settings.caves);
+				DigPipe.AnimateOilHeight(settings.caves.drainTimeStartCatch);
+				SetPhase(GamePhase.OilCatch);
+			});
+		}
+
+		/// <summary>
+		/// Stops time and shows the pause panel, or resumes.
+		/// </summary>
+		public void PauseGame(bool pause)
+		{
+			Time.timeScale = pause ? 0 : 1;
+			gamePaused.Value = pause;
 		}
 
 		public void DebugEndGame(bool didLose)
 		{
+			gameReady = false;
 			GameLose = didLose;
 			if (didLose)
 			{
@@ -122,10 +368,45 @@ namespace Brinonor.OilHunt2
 			SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 		}
 
+		/// <summary>
+		/// Builds the level from its data, puts the player at its centre and starts the run.
+		/// </summary>
 		protected virtual void Setup()
 		{
+			AppManager app = AppManager.Instance;
 			settings = GameSettings.Instance;
 			worldSettings = OverworldSettings.Instance;
+			// The start menu fades the listener out on its way here.
+			AudioListener.volume = app.PlayerData.sounds.Value ? 1 : 0;
+
+			SetupAdLogic();
+			level = LoadLevelData();
+			world = worldSettings.GetWorldForLevelData(level);
+			worldSounds.StartPlaylist(world.worldSounds);
+
+			LevelController gameLevel = new GameObject(level.name, typeof(LevelController)).GetComponent<LevelController>();
+			gameLevel.transform.position = settings.geometry.centerOffset;
+			gameLevel.Build(level);
+			foreach (LevelPanner p in gameLevel.Panners)
+			{
+				if (p.IsMain) { refPanner = p; break; }
+			}
+
+			player = Instantiate(settings.prefabs.player);
+			playerT = player.transform;
+			playerT.position = gameLevel.transform.position;
+			player.Setup(this);
+			refPannerLimits = refPanner.Limits;
+			player.MoveLimits = new Vector2(refPannerLimits.x + settings.geometry.sideLimits, refPannerLimits.y - settings.geometry.sideLimits);
+
+			gameReady = true;
+			SetupLevel(gameLevel);
+			SetPhase(GamePhase.OilRun);
+
+			if (!app.InTutorial)
+			{
+				app.Ads.LoadAdSubscribe(Ads.AdType.Continue);
+			}
 		}
 
 		protected abstract void SetupAdLogic();
@@ -188,18 +469,40 @@ namespace Brinonor.OilHunt2
 			return phase;
 		}
 
+		/// <summary>
+		/// The main panner's cave whose bounds hold the position, widened by pipeFudgeFactor.
+		/// </summary>
 		protected virtual OilCaveData RaycastOilCave(Vector3 position, out Vector2 hitpos)
 		{
-			hitpos = Vector2.zero;
+			hitpos = position;
+			foreach (LevelBlock block in refPanner.BlockQueue)
+			{
+				foreach (OilCaveData cave in block.OilCaves)
+				{
+					Bounds b = cave.View.Bounds;
+					if (Mathf.Abs(position.x - b.center.x) <= b.extents.x + settings.caves.pipeFudgeFactor &&
+						Mathf.Abs(position.y - b.center.y) <= b.extents.y)
+					{
+						return cave;
+					}
+				}
+			}
 			return null;
 		}
 
 		protected void FadeMusicWorldSounds(float volume, float duration)
 		{
+			music.FadeToVolume(volume, duration);
+			worldSounds.FadeToVolume(volume, duration);
 		}
 
 		protected void FireGameEndEvent(bool didLose)
 		{
+			AppManager.Instance.AnalyticsProgression(didLose ? GAProgressionStatus.Fail : GAProgressionStatus.Complete, world.id, level.LevelId);
+			if (OnGameEnd != null)
+			{
+				OnGameEnd(didLose);
+			}
 		}
 
 		/// <summary>

@@ -8,6 +8,11 @@ namespace Brinonor.OilHunt2
 	/// </summary>
 	public class LevelBlock : MonoBehaviour
 	{
+		[SerializeField]
+		protected float width = 1f;
+
+		public float Width { get { return width; } }
+
 		public IEnumerable<OilCaveData> OilCaves
 		{
 			get { return GetComponentsInChildren<OilCaveData>(true); }

@@ -32,10 +32,16 @@ namespace Brinonor.OilHunt2
 
 		public OilCaveView View { get { return view; } }
 
+		/// <summary>
+		/// The oil level, 0 to 1, that the amount stands for.
+		/// </summary>
+		public float Level { get { return currentLevel; } }
+
 		void Awake()
 		{
 			Amount = oilAmount;
 			currentLevel = oilLevel;
+			view.Level = oilLevel;
 		}
 
 		public void SetOilAmountLevel(float amount, float level)

@@ -69,8 +69,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		// Loaded assets go with the reset too, so settings singletons load afresh.
 		internal static void Clear()
 		{
+			foreach (Object o in cache.Values)
+				o.destroyed = true;
 			cache.Clear();
 		}
 

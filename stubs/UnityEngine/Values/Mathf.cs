@@ -15,6 +15,7 @@ namespace UnityEngine
 		public static int Max(int a, int b) { return Math.Max(a, b); }
 		public static float Max(float a, float b) { return Math.Max(a, b); }
 		public static int Min(int a, int b) { return Math.Min(a, b); }
+		public static float Min(float a, float b) { return Math.Min(a, b); }
 
 		// Critically damped spring towards target over Time.deltaTime.
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
