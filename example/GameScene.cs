@@ -92,13 +92,25 @@ namespace Example
 			Child(pauseUI.transform, "Leave", typeof(Button)).GetComponent<Button>().onClick.AddListener(pauseUI.ButtonLeave);
 			Set(ui, "pauseUI", pauseUI);
 
-			Set(ui, "continueUI", Child(canvas.transform, "Continue", typeof(UIContinue)).GetComponent<UIContinue>());
+			UIContinue continueUI = Child(canvas.transform, "Continue", typeof(UIContinue)).GetComponent<UIContinue>();
+			Button token = Child(continueUI.transform, "Token", typeof(Button)).GetComponent<Button>();
+			token.onClick.AddListener(continueUI.ButtonToken);
+			Set(continueUI, "buttonToken", token);
+			Button ad = Child(continueUI.transform, "Ad", typeof(Button)).GetComponent<Button>();
+			ad.onClick.AddListener(continueUI.ButtonAd);
+			Set(continueUI, "buttonAd", ad);
+			Child(continueUI.transform, "Skip", typeof(Button)).GetComponent<Button>().onClick.AddListener(continueUI.ButtonSkip);
+			Set(continueUI, "imgTimer", Child(continueUI.transform, "Timer", typeof(Image)).GetComponent<Image>());
+			GameObject flood = Child(continueUI.transform, "Oil Flood", typeof(Image));
+			flood.SetActive(false);
+			Set(continueUI, "oilFlood", flood);
+			Set(ui, "continueUI", continueUI);
 
 			UIGameOver gameOver = Child(canvas.transform, "Game Over", typeof(UIGameOver)).GetComponent<UIGameOver>();
 			Set(gameOver, "offerPanel", Child(gameOver.transform, "Offer"));
 			GameObject buttons = Child(gameOver.transform, "Buttons");
 			Set(gameOver, "buttonPanel", buttons);
-			Set(gameOver, "HideObjects", new GameObject[0]);
+			Set(gameOver, "HideObjects", new[] { pause.gameObject });
 			Child(buttons.transform, "Restart", typeof(Button)).GetComponent<Button>().onClick.AddListener(manager.GameReset);
 			Child(buttons.transform, "Menu", typeof(Button)).GetComponent<Button>().onClick.AddListener(manager.MenuReturn);
 			Set(ui, "gameOver", gameOver);

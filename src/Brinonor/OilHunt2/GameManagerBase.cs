@@ -281,9 +281,8 @@ namespace Brinonor.OilHunt2
 		{
 			if (doContinue)
 			{
-				// A missed dig is resumed from the run it started in.
-				if (DigPipe != null) { DigPipe.AnimateAlpha(0, settings.caves.pipeFadeTime); }
-				SetPhase(PlayerContinue(GamePhase.OilRun));
+				// A missed dig resumes as a finished catch does: the pipe fades and the run goes on.
+				SetPhase(PlayerContinue(GamePhase.OilCatch));
 				return;
 			}
 			GameLose = true;
