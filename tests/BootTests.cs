@@ -13,7 +13,7 @@ namespace Tests
 		{
 			AppManager app = Boot();
 
-			Assert.True(app.GetParameter<bool>("FromBoot"));
+			Assert.Contains("From boot True", log.ToString());
 			Assert.False(app.PlayerData.firstBoot);
 			Assert.False(new SaveManager().LoadData().firstBoot);
 			Assert.Contains(GameAnalytics.DesignEvents, e => e.eventName == "GameLoad.FirstBoot");

@@ -21,6 +21,8 @@ namespace Brinonor.OilHunt2
 	{	
 		[SerializeField] protected UILevelProgress levelProgress;
 		[SerializeField] protected UIPanel panelSettings;
+		[SerializeField] protected UISliderToggle toggleSounds;
+		[SerializeField] protected UISliderToggle toggleNotifications;
 		[SerializeField] protected UIPanel panelStore;
 		[SerializeField] protected UIQuestDisplay questDisplay;
 
@@ -106,6 +108,8 @@ namespace Brinonor.OilHunt2
 			questDisplay.ShowPanel(show:true);
 
 			panelSettings.ShowPanel(show:false);
+			toggleSounds.ConnectBoolReactive(app.PlayerData.sounds);
+			toggleNotifications.ConnectBoolReactive(app.PlayerData.notifications);
 			panelStore.ShowPanel(show:false);
 
 			if(tokenCount != null) { 

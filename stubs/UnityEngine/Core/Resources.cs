@@ -69,8 +69,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		// Loaded assets go with the reset, so the game's cached instances load afresh.
 		internal static void Clear()
 		{
+			foreach (Object asset in cache.Values)
+				asset.destroyed = true;
 			cache.Clear();
 		}
 

@@ -59,16 +59,33 @@ namespace UnityEngine.UI
 		public string text { get; set; } = string.Empty;
 	}
 
+	// A change of spacing lays the children out again at once, where the engine waits for the next draw.
 	public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
 	{
-		public float spacing { get; set; }
+		float space;
+
+		public float spacing
+		{
+			get { return space; }
+			set
+			{
+				space = value;
+				SetLayoutVertical();
+			}
+		}
+
+		public virtual void SetLayoutVertical()
+		{
+		}
 	}
 
 	public static class LayoutRebuilder
 	{
-		// Nothing is laid out: positions of UI children are not computed by the stand-in.
+		// Only layout groups place children; other positions of UI children are not computed by the stand-in.
 		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
 		{
+			foreach (HorizontalOrVerticalLayoutGroup group in layoutRoot.GetComponentsInChildren<HorizontalOrVerticalLayoutGroup>(true))
+				group.SetLayoutVertical();
 		}
 	}
 }
