@@ -15,13 +15,16 @@ namespace Tests
 		AppManager app;
 		PlayerCatcher player;
 
-		/// <summary>Starts the player's level as the menu's Play does, and waits out the arrival.</summary>
+		/// <summary>Starts the player's level with the menu's Play, and waits out the arrival.</summary>
 		GameManagerV2 Play()
 		{
 			app = Boot();
-			app.SetParameter("UsePlayerLevel", true);
-			app.SetParameter("IsAnimating", true);
-			SceneManager.LoadScene("Game");
+			Frames(2);
+			Click("Canvas/Buttons/Play");
+			for (int i = 0; i < 1200 && SceneManager.GetActiveScene().name != "Game"; i++)
+			{
+				EngineLoop.Frame();
+			}
 			Frames(300);
 			player = EngineLoop.SceneRoots().Select(g => g.GetComponent<PlayerCatcher>()).First(p => p != null);
 			return (GameManagerV2)GameManagerBase.Instance;
@@ -62,7 +65,7 @@ namespace Tests
 			for (int i = 0; i < 1800 && SceneManager.GetActiveScene().name != "StartMenu"; i++)
 			{
 				EngineLoop.Frame();
-				questUpdate = app.GetParameter<bool>("QuestUpdate");
+				questUpdate |= app.GetParameter<bool>("QuestUpdate");
 			}
 
 			Assert.Equal("StartMenu", SceneManager.GetActiveScene().name);
