@@ -107,7 +107,9 @@ namespace Example
 			Set(ui, "continueUI", continueUI);
 
 			UIGameOver gameOver = Child(canvas.transform, "Game Over", typeof(UIGameOver)).GetComponent<UIGameOver>();
-			Set(gameOver, "offerPanel", Child(gameOver.transform, "Offer"));
+			GameObject offer = Child(gameOver.transform, "Offer");
+			Set(gameOver, "offerPanel", offer);
+			StartMenuScene.NoAdsItem(offer.transform);
 			GameObject buttons = Child(gameOver.transform, "Buttons");
 			Set(gameOver, "buttonPanel", buttons);
 			Set(gameOver, "HideObjects", new[] { pause.gameObject });

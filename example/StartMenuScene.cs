@@ -138,10 +138,7 @@ namespace Example
 			Set(store, "itemSmall", StoreItem(store.transform, "Small"));
 			Set(store, "itemMedium", StoreItem(store.transform, "Medium"));
 			Set(store, "itemLarge", StoreItem(store.transform, "Large"));
-			UIStoreNoAdsItem noAds = Ui(store.transform, "No Ads", typeof(UIStoreNoAdsItem), typeof(Button)).GetComponent<UIStoreNoAdsItem>();
-			Set(noAds, "labelPrice", Label(noAds.transform, "Price"));
-			Set(noAds, "buttonPurchase", noAds.GetComponent<Button>());
-			noAds.GetComponent<Button>().onClick.AddListener(noAds.HandlePurchase);
+			NoAdsItem(store.transform);
 			Set(store, "hideObjects", new GameObject[0]);
 			// The store fades, so it loses focus (and hides the token counter) once it is closed.
 			FieldInfo field = typeof(UIPanel).GetField("animationSettings", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -203,9 +200,17 @@ namespace Example
 			UIStoreItem item = Ui(parent, name, typeof(UIStoreItem), typeof(Button)).GetComponent<UIStoreItem>();
 			Set(item, "labelPrice", Label(item.transform, "Price"));
 			Set(item, "labelContentCount", Label(item.transform, "Count"));
-			Set(item, "buttonPurchase", item.GetComponent<Button>());
 			item.GetComponent<Button>().onClick.AddListener(item.HandlePurchase);
 			return item;
+		}
+
+		/// <summary>The remove-ads purchase, in the store and in the game-over offer.</summary>
+		public static void NoAdsItem(Transform parent)
+		{
+			UIStoreNoAdsItem noAds = Ui(parent, "No Ads", typeof(UIStoreNoAdsItem), typeof(Button)).GetComponent<UIStoreNoAdsItem>();
+			Set(noAds, "labelPrice", Label(noAds.transform, "Price"));
+			Set(noAds, "buttonPurchase", noAds.GetComponent<Button>());
+			noAds.GetComponent<Button>().onClick.AddListener(noAds.HandlePurchase);
 		}
 
 		/// <summary>The button opens the panel; the panel's Close button closes it.</summary>
