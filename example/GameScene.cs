@@ -114,6 +114,7 @@ namespace Example
 			Child(buttons.transform, "Restart", typeof(Button)).GetComponent<Button>().onClick.AddListener(manager.GameReset);
 			Child(buttons.transform, "Menu", typeof(Button)).GetComponent<Button>().onClick.AddListener(manager.MenuReturn);
 			Set(ui, "gameOver", gameOver);
+			CheatPanel.Build();
 		}
 	}
 }

@@ -152,6 +152,7 @@ namespace Example
 			field.SetValue(store, fade);
 			Set(ui, "panelStore", store);
 			Set(ui, "btnStore", PanelButton(bar.transform, "Store", store));
+			CheatPanel.Build();
 		}
 
 		static Transform Point(Transform parent, string name, float x, float y)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Camera, Canvas, CanvasGroup), not the real engine: an orthographic
+// Stand-in for UnityEngine (Camera, Screen, Canvas, CanvasGroup), not the real engine: an orthographic
 // 1080 x 1920 view looking along +z, nothing drawn.
 namespace UnityEngine
 {
@@ -63,6 +63,19 @@ namespace UnityEngine
 
 		public void Render()
 		{
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width
+		{
+			get { return 1080; }
+		}
+
+		public static int height
+		{
+			get { return 1920; }
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Input, KeyCode), not the real engine: the host feeds keys and fingers in.
+// Stand-in for UnityEngine (Input, KeyCode, Touch), not the real engine: the host feeds keys and fingers in.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,6 +6,11 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		Escape = 27
+	}
+
+	public struct Touch
+	{
+		public Vector2 position { get; set; }
 	}
 
 	public static class Input
@@ -32,6 +37,16 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key)
 		{
 			pressed.Add(key);
+		}
+
+		public static int touchCount
+		{
+			get { return Fingers.Count; }
+		}
+
+		public static Touch[] touches
+		{
+			get { return Fingers.ConvertAll(p => new Touch { position = p }).ToArray(); }
 		}
 
 		// Stand-in only: puts a finger down at a screen point.

@@ -33,6 +33,24 @@ namespace Brinonor.OilHunt2.Cheats {
         public void Start() {
             // Both panels start hidden.
             CloseCheats();
+            touchRadius = targetRatio * Mathf.Min(Screen.width, Screen.height);
+            comparePts = new[] { Vector2.zero, new Vector2(Screen.width, 0), new Vector2(0, Screen.height), new Vector2(Screen.width, Screen.height) };
+        }
+
+        public void Update() {
+            // Opens once requiredTouchs fingers are down at once, each within touchRadius of a
+            // different screen corner.
+            if (Input.touchCount < requiredTouchs || rootStart.activeSelf || rootGame.activeSelf) return;
+            int corners = 0;
+            foreach (var pt in comparePts) {
+                foreach (var touch in Input.touches) {
+                    if (Vector2.Distance(touch.position, pt) < touchRadius) {
+                        corners++;
+                        break;
+                    }
+                }
+            }
+            if (corners >= requiredTouchs) OpenCheats();
         }
 
         private void OpenCheats() {
