@@ -61,6 +61,7 @@ namespace Example
 			Set(quests, "rootInProgress", inProgress);
 			Set(quests, "imageProgress", Ui(inProgress.transform, "Progress", typeof(Image)).GetComponent<Image>());
 			Set(quests, "rootComplete", Ui(quests.transform, "Complete"));
+			QuestTexts(quests, inProgress.transform);
 			Set(ui, "questDisplay", quests);
 
 			UILevelProgress progress = Ui(canvas.transform, "Level Progress", typeof(UILevelProgress), typeof(CanvasGroup)).GetComponent<UILevelProgress>();
@@ -168,6 +169,22 @@ namespace Example
 			Set(gauge, "fill", Child(gauge.transform, "Oil").transform);
 			Set(gauge, "fillAmount", amount);
 			return gauge;
+		}
+
+		/// <summary>The quest panel's labels (the unlock text is punched, so they have a RectTransform), text ids and step times.</summary>
+		static void QuestTexts(UIQuestDisplay quests, Transform inProgress)
+		{
+			Set(quests, "labelNextUnlock", Ui(inProgress, "Next Unlock", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+			Set(quests, "labelAreaName", Ui(inProgress, "Area", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+			Set(quests, "labelProgressCounter", Ui(inProgress, "Counter", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+			Set(quests, "labelMissionCount", Ui(inProgress, "Mission", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+			Set(quests, "unlockId", "QuestUnlock");
+			Set(quests, "textDisplayTime", 2f);
+			Set(quests, "alertScale", new Vector3(0.2f, 0.2f, 0f));
+			Set(quests, "alertTime", 0.3f);
+			Set(quests, "fillTime", 0.5f);
+			Set(quests, "hideTime", 1f);
+			Set(quests, "sfxLevelUp", "Quest_LevelUp");
 		}
 
 		/// <summary>A UI object: its transform is a RectTransform.</summary>

@@ -136,6 +136,12 @@ namespace UnityEngine
 					yield return g;
 		}
 
+		// Stand-in only: the host's app gains or loses focus.
+		public static void Focus(bool focus)
+		{
+			SendMessageToAll("OnApplicationFocus", focus);
+		}
+
 		internal static void RequestQuit()
 		{
 			QuitRequested = true;
