@@ -92,6 +92,7 @@ namespace Tests
 		[Fact]
 		public void ResetThroughTheModalClearsProgress()
 		{
+			new SaveManager().SetValue("TutorialComplete", true);
 			AppManager app = Boot();
 			app.PlayerData.levelsWon.Value = 3;
 			app.DataSave();
