@@ -60,12 +60,12 @@ namespace Tests
 			Click("Canvas/Cave Run/Pipe");
 		}
 
-		/// <summary>The bubble asks to play and the play button is the only one.</summary>
+		/// <summary>The bubble asks to play and the play button is the only one, ready to press.</summary>
 		static void AssertMenuStep()
 		{
 			Assert.True(Active(Dialogue));
 			Assert.StartsWith("The island is out of oil!", Text(Dialogue + "/Bubble/Label"));
-			Assert.True(Active("Canvas/Buttons/Play"));
+			Assert.True(Active("Canvas/Buttons/Play") && StartMenu.Instance.UI.ButtonGroup.interactable);
 			Assert.False(Active("Canvas/Buttons/Settings") || Active("Canvas/Buttons/Store") || Active("Canvas/Buttons/Popup"));
 		}
 
