@@ -28,7 +28,7 @@ namespace Tests
 			return AppManager.Instance;
 		}
 
-		static void Click(string path)
+		new static void Click(string path)
 		{
 			path.FindByScenePath().GetComponent<Button>().Click();
 			Frames(30);

@@ -41,11 +41,11 @@ namespace Tests
 			TMP_InputField level = Find<TMP_InputField>("Cheats/Start/Level");
 			Assert.Equal("0", level.text);
 			level.text = "99";
-			Find<Button>("Cheats/Start/Set Level").Click();
+			Click("Cheats/Start/Set Level");
 			Assert.Equal("5", level.text);
 			Assert.Equal(5, new SaveManager().LoadData().levels);
 			Assert.True("World/Harbour".FindByScenePath().activeSelf);
-			Find<Button>("Cheats/Start/Level -1").Click();
+			Click("Cheats/Start/Level -1");
 			Assert.Equal(4, app.PlayerData.levelsWon.Value);
 			Assert.False("World/Harbour".FindByScenePath().activeSelf);
 		}
@@ -56,7 +56,7 @@ namespace Tests
 			new SaveManager().SetValue("TutorialComplete", true);
 			AppManager app = Boot();
 			Frames(2);
-			Find<Button>("Canvas/Buttons/Play").Click();
+			Click("Canvas/Buttons/Play");
 			for (int i = 0; i < 1200 && SceneManager.GetActiveScene().name != "Game"; i++)
 			{
 				EngineLoop.Frame();
@@ -70,7 +70,7 @@ namespace Tests
 			Find<InputField>("Cheats/Game/Oil Ratio").text = "0.25";
 			Assert.Equal(0.25f * game.LevelOilGoal, game.PlayerOilCollected.Value, 3);
 
-			Find<Button>("Cheats/Game/Win").Click();
+			Click("Cheats/Game/Win");
 			Assert.Equal(1, app.PlayerData.levelsWon.Value);
 			for (int i = 0; i < 1800 && SceneManager.GetActiveScene().name != "StartMenu"; i++)
 			{

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using Brinonor.OilHunt2;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityToolbag;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +45,16 @@ namespace Tests
 			{
 				EngineLoop.Frame();
 			}
+		}
+
+		protected static void Click(string path)
+		{
+			path.FindByScenePath().GetComponent<Button>().Click();
+		}
+
+		protected static string Text(string path)
+		{
+			return path.FindByScenePath().GetComponent<TextMeshProUGUI>().text;
 		}
 
 		/// <summary>Loads the Boot scene and runs frames until the start menu is active.</summary>

@@ -30,11 +30,6 @@ namespace Tests
 			return (GameManagerV2)GameManagerBase.Instance;
 		}
 
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
 		/// <summary>Runs right with a finger on the right of the screen until past x, then lets go.</summary>
 		void RunRightPast(float x)
 		{

@@ -39,11 +39,6 @@ namespace Tests
 			Frames(300);
 		}
 
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
 		static bool Active(string path)
 		{
 			GameObject go = path.FindByScenePath();

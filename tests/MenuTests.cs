@@ -10,11 +10,6 @@ namespace Tests
 {
 	public class MenuTests : GameTest
 	{
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
 		static string PlayerAnim()
 		{
 			return StartMenu.Instance.Player.SpineSprite.AnimationState.GetCurrent(0).Animation.Name;

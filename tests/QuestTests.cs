@@ -12,16 +12,6 @@ namespace Tests
 {
 	public class QuestTests : GameTest
 	{
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
-		static string Text(string path)
-		{
-			return path.FindByScenePath().GetComponent<TextMeshProUGUI>().text;
-		}
-
 		/// <summary>Boots with that many levels won, 5 tokens and the tutorial done.</summary>
 		static AppManager Boot(int levels)
 		{

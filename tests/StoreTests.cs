@@ -15,16 +15,6 @@ namespace Tests
 {
 	public class StoreTests : GameTest
 	{
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
-		static string Text(string path)
-		{
-			return path.FindByScenePath().GetComponent<TextMeshProUGUI>().text;
-		}
-
 		/// <summary>Boots to the menu with the tutorial done and opens the store panel.</summary>
 		static AppManager OpenStore()
 		{

@@ -15,20 +15,10 @@ namespace Tests
 	{
 		const string Dialogue = "Tutorial(Clone)/Canvas/Dialogue";
 
-		static void Click(string path)
-		{
-			path.FindByScenePath().GetComponent<Button>().Click();
-		}
-
 		static bool Active(string path)
 		{
 			GameObject go = path.FindByScenePath();
 			return go != null && go.activeInHierarchy;
-		}
-
-		static string Text(string path)
-		{
-			return path.FindByScenePath().GetComponent<TextMeshProUGUI>().text;
 		}
 
 		static void WaitFor(string scene)
