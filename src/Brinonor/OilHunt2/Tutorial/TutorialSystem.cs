@@ -51,8 +51,9 @@ namespace Brinonor.OilHunt2.Tutorial
 
 		void HandleMenu(StartMenu menu)
 		{
-			// The tutorial shows the buttons itself.
+			// The tutorial shows the buttons itself; a level left from its pause menu leaves its goal behind.
 			menu.UI.IgnoreShowButton = true;
+			notification.ShowPanel(false);
 			StartCoroutine(ShowMenu(menu));
 		}
 
