@@ -46,18 +46,15 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	public class InterstitialAd
+	// Stand-in only: the loading, showing and closing both kinds of ad share.
+	public abstract class AdBase
 	{
 		bool loaded;
 
 		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-		public InterstitialAd(string adUnitId)
-		{
-		}
-
-		public void LoadAd(AdRequest request)
+		protected void Load()
 		{
 			bool fail = MobileAds.Consume(ref MobileAds.FailNextLoad);
 			EngineLoop.Later(1, () =>
@@ -77,21 +74,37 @@ namespace GoogleMobileAds.Api
 			return loaded;
 		}
 
-		public void Show()
+		// Opens a frame later and closes by itself after closeAfter frames.
+		protected void Open(int closeAfter)
 		{
 			loaded = false;
 			EngineLoop.Later(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
-			EngineLoop.Later(3, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+			EngineLoop.Later(closeAfter, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
 		}
 	}
 
-	public class RewardBasedVideoAd
+	public class InterstitialAd : AdBase
+	{
+		public InterstitialAd(string adUnitId)
+		{
+		}
+
+		public void LoadAd(AdRequest request)
+		{
+			Load();
+		}
+
+		public void Show()
+		{
+			Open(3);
+		}
+	}
+
+	public class RewardBasedVideoAd : AdBase
 	{
 		static RewardBasedVideoAd instance;
-		bool loaded;
 
-		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdStarted, OnAdClosed;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdStarted;
 		public event EventHandler<Reward> OnAdRewarded;
 
 		static RewardBasedVideoAd()
@@ -106,32 +119,15 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
-			bool fail = MobileAds.Consume(ref MobileAds.FailNextLoad);
-			EngineLoop.Later(1, () =>
-			{
-				if (fail)
-				{
-					OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-					return;
-				}
-				loaded = true;
-				OnAdLoaded?.Invoke(this, EventArgs.Empty);
-			});
-		}
-
-		public bool IsLoaded()
-		{
-			return loaded;
+			Load();
 		}
 
 		public void Show()
 		{
-			loaded = false;
-			EngineLoop.Later(1, () => OnAdOpening?.Invoke(this, EventArgs.Empty));
 			EngineLoop.Later(2, () => OnAdStarted?.Invoke(this, EventArgs.Empty));
 			if (!MobileAds.Consume(ref MobileAds.SkipNextReward))
 				EngineLoop.Later(3, () => OnAdRewarded?.Invoke(this, new Reward()));
-			EngineLoop.Later(4, () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+			Open(4);
 		}
 	}
 }
