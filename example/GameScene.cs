@@ -87,7 +87,7 @@ namespace Example
 			Set(ui, "caveRun", caveRun);
 
 			UIPause pauseUI = Child(canvas.transform, "Pause Menu", typeof(UIPause)).GetComponent<UIPause>();
-			Child(pauseUI.transform, "Resume", typeof(Button)).GetComponent<Button>().onClick.AddListener(pauseUI.ButtonResume);
+			Child(pauseUI.transform, "Resume", typeof(Button), typeof(UIBackButton)).GetComponent<Button>().onClick.AddListener(pauseUI.ButtonResume);
 			Child(pauseUI.transform, "Restart", typeof(Button)).GetComponent<Button>().onClick.AddListener(pauseUI.ButtonRestart);
 			Child(pauseUI.transform, "Leave", typeof(Button)).GetComponent<Button>().onClick.AddListener(pauseUI.ButtonLeave);
 			Set(ui, "pauseUI", pauseUI);

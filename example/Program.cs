@@ -63,6 +63,9 @@ namespace Example
 					button.Click();
 				}
 				break;
+			case "set":
+				Set(line.Substring(4, Math.Max(line.LastIndexOf(' ') - 4, 0)).Trim(), words[words.Length - 1]);
+				break;
 			case "key":
 				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
 				break;
@@ -78,6 +81,29 @@ namespace Example
 			}
 		}
 
+		/// <summary>What a finger does: sets the Slider's value or the input field's text, so that its change event runs.</summary>
+		static void Set(string path, string value)
+		{
+			GameObject target = path.FindByScenePath();
+			float number;
+			if (target?.GetComponent<Slider>() != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+			{
+				target.GetComponent<Slider>().value = number;
+			}
+			else if (target?.GetComponent<InputField>() != null)
+			{
+				target.GetComponent<InputField>().text = value;
+			}
+			else if (target?.GetComponent<TMP_InputField>() != null)
+			{
+				target.GetComponent<TMP_InputField>().text = value;
+			}
+			else
+			{
+				Console.WriteLine("No slider or field for " + value + " at " + path);
+			}
+		}
+
 		static void PrintScreen()
 		{
 			foreach (GameObject root in EngineLoop.SceneRoots().ToList())
@@ -89,6 +115,18 @@ namespace Example
 				foreach (Text text in root.GetComponentsInChildren<Text>(false))
 				{
 					Console.WriteLine("text   " + Builders.PathOf(text.transform) + ": " + text.text);
+				}
+				foreach (Slider slider in root.GetComponentsInChildren<Slider>(false))
+				{
+					Console.WriteLine("slider " + Builders.PathOf(slider.transform) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+				}
+				foreach (InputField field in root.GetComponentsInChildren<InputField>(false))
+				{
+					Console.WriteLine("field  " + Builders.PathOf(field.transform) + ": " + field.text);
+				}
+				foreach (TMP_InputField field in root.GetComponentsInChildren<TMP_InputField>(false))
+				{
+					Console.WriteLine("field  " + Builders.PathOf(field.transform) + ": " + field.text);
 				}
 				foreach (Button button in root.GetComponentsInChildren<Button>(false))
 				{

@@ -231,12 +231,12 @@ namespace Example
 			noAds.GetComponent<Button>().onClick.AddListener(noAds.HandlePurchase);
 		}
 
-		/// <summary>The button opens the panel; the panel's Close button closes it.</summary>
+		/// <summary>The button opens the panel; the panel's Close button, or Escape, closes it.</summary>
 		static Button PanelButton(Transform bar, string name, UIPanel panel)
 		{
 			Button button = Ui(bar, name, typeof(Button)).GetComponent<Button>();
 			button.onClick.AddListener(() => panel.ShowPanel(true));
-			Ui(panel.transform, "Close", typeof(Button)).GetComponent<Button>().onClick.AddListener(() => panel.ShowPanel(false));
+			Ui(panel.transform, "Close", typeof(Button), typeof(UIBackButton)).GetComponent<Button>().onClick.AddListener(() => panel.ShowPanel(false));
 			return button;
 		}
 	}

@@ -88,7 +88,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PauseStopsTheLevelAndItsButtonsResumeRestartAndLeave()
+		public void PauseStopsTheLevelAndEscapeResumesAndItsButtonsRestartAndLeave()
 		{
 			GameManagerV2 game = Play();
 			Input.TouchDown(new Vector2(1000, 960));
@@ -100,7 +100,7 @@ namespace Tests
 			Assert.Equal(x, player.transform.position.x);
 			Assert.True(GameUI.Instance.PauseUI.IsShowing);
 
-			Click("Canvas/Pause Menu/Resume");
+			Input.PressKey(KeyCode.Escape);
 			Frames(10);
 			Assert.True(player.transform.position.x > x);
 			Assert.False(GameUI.Instance.PauseUI.IsShowing);

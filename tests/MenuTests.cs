@@ -122,5 +122,22 @@ namespace Tests
 			Assert.False(new SaveManager().LoadData().sounds);
 			Assert.Equal("Off", label.text);
 		}
+
+		[Fact]
+		public void EscapeClosesTheLastOpenedPanelFirst()
+		{
+			Boot();
+			Click("Canvas/Buttons/Settings");
+			Click("Canvas/Buttons/Store");
+			Frames(30);
+			Input.PressKey(KeyCode.Escape);
+			Frames(30);
+			Assert.False("Canvas/Store".FindByScenePath().activeSelf);
+			Assert.True("Canvas/Settings".FindByScenePath().activeSelf);
+
+			Input.PressKey(KeyCode.Escape);
+			Frames(1);
+			Assert.False("Canvas/Settings".FindByScenePath().activeSelf);
+		}
 	}
 }
