@@ -179,7 +179,7 @@ namespace Tests
 			CheckProvider(new AdMobProvider(), () => MobileAds.SkipNextReward = true, () => MobileAds.FailNextLoad = true);
 		}
 
-		/// <summary>Each ad loads and shows, Continue with its reward; then one without its reward, then a failed load.</summary>
+		/// <summary>Each ad loads and shows, Continue with its reward; then one without its reward while the game is paused, then a failed load.</summary>
 		static void CheckProvider(IAdProvider provider, Action skipReward, Action failLoad)
 		{
 			Await(provider.Initialize());
@@ -190,6 +190,7 @@ namespace Tests
 				Assert.Equal(type == AdType.Continue ? AdResult.Rewarded : AdResult.Closed, Await(provider.ShowAd(type)));
 			}
 
+			Time.timeScale = 0;
 			skipReward();
 			Assert.Equal(AdStatus.Ready, Await(provider.LoadAd(AdType.Continue)));
 			Assert.Equal(AdResult.Closed, Await(provider.ShowAd(AdType.Continue)));

@@ -74,6 +74,12 @@ namespace GoogleMobileAds.Api
 			return loaded;
 		}
 
+		// Releases the ad: it is no longer loaded.
+		public void Destroy()
+		{
+			loaded = false;
+		}
+
 		// Opens a frame later and closes by itself after closeAfter frames.
 		protected void Open(int closeAfter)
 		{

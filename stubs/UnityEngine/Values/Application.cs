@@ -6,6 +6,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
+		IPhonePlayer = 8,
 		Android = 11
 	}
 

@@ -108,6 +108,8 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 				yield break;
 			}
 
+			this.adsStatus[ adType ] = Ads.AdStatus.Preloading;
+
 			// Nothing loaded before, load the requested one
 			switch( adType )
 			{
@@ -133,8 +135,6 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 					yield break;
 			}
 
-			this.adsStatus[ adType ] = Ads.AdStatus.Preloading;
-
 			// Wait for the loading
 			float timeout = this.settings.fallbackTimeout;
 
@@ -144,7 +144,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 			{
 				yield return null;
 
-				timeout -= Time.deltaTime;
+				timeout -= Time.unscaledDeltaTime;
 
 				if( timeout <= 0f )
 				{
@@ -203,7 +203,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 				while( this.adsStatus[ adType ] == Ads.AdStatus.Preloading )
 				{
 					yield return null;
-					timeout -= Time.deltaTime;
+					timeout -= Time.unscaledDeltaTime;
 
 					if( timeout <= 0f )
 					{
@@ -239,7 +239,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 					while( this.bootAd.IsLoaded() == false && timeout > 0f )
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 
 					if( this.bootAd.IsLoaded() == true )
@@ -255,7 +255,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 					while( AdinCube.Interstitial.IsReady() == false && timeout > 0f )
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 
 					if( AdinCube.Interstitial.IsReady() == true )
@@ -275,7 +275,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 					while( AdinCube.Rewarded.IsReady() == false && timeout > 0f )
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 
 					if( AdinCube.Rewarded.IsReady() == true )
@@ -316,7 +316,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 					while( timeout > 0f && this.didReward == false )
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 				}
 
@@ -335,15 +335,23 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 		private void		LoadBootAd()
 		{
 			// A new InterstitialAd is built on every boot load. Handlers are attached before
-			// LoadAd so an early callback is not missed.
+			// LoadAd so an early callback is not missed. The previous one is unhooked and destroyed.
+			if( this.bootAd != null )
+			{
+				this.bootAd.OnAdLoaded -= this.HandleLoadedBoot;
+				this.bootAd.OnAdFailedToLoad -= this.HandleLoadFailBoot;
+				this.bootAd.OnAdOpening -= this.HandleOpenedBoot;
+				this.bootAd.OnAdClosed -= this.HandleClosedBoot;
+				this.bootAd.Destroy();
+			}
+
 			this.bootAd	= new InterstitialAd( this.settings.HouseAdId );
 			this.bootAd.OnAdLoaded += this.HandleLoadedBoot;
 			this.bootAd.OnAdFailedToLoad += this.HandleLoadFailBoot;
 			this.bootAd.OnAdOpening += this.HandleOpenedBoot;
 			this.bootAd.OnAdClosed += this.HandleClosedBoot;
-			this.bootAd.LoadAd( new AdRequest.Builder().Build() );
-
 			this.adsStatus[ AdType.BootAd ] = Ads.AdStatus.Preloading;
+			this.bootAd.LoadAd( new AdRequest.Builder().Build() );
 		}
 
 		private void		HandleLoadedBoot( object sender, EventArgs e )

@@ -4,7 +4,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 {
 	/// <summary>
 	/// Asset loaded from Resources. Timeouts are in seconds, since callers reduce them by
-	/// Time.deltaTime.
+	/// Time.unscaledDeltaTime.
 	/// </summary>
 	public class AdInCubeSettings: ScriptableObject
 	{
@@ -47,7 +47,7 @@ namespace Brinonor.OilHunt2.Ads.AdInCube
 		{
 			get
 			{
-                return extraIds.houseAdAndroid;
+				return Application.platform == RuntimePlatform.IPhonePlayer ? extraIds.houseAdIOS : extraIds.houseAdAndroid;
 			}
 		}
 	}

@@ -90,8 +90,8 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 			var isBoot = type == AdType.BootAd;
 			var ad = isBoot?adBoot:adInterstitial;
 			// The old instance may carry either handler set, so both are removed. Removing a
-			// delegate that was never added does nothing. Once detached, the replaced ad can no
-			// longer change adsStatus.
+			// delegate that was never added does nothing. Once detached and destroyed, the replaced
+			// ad can no longer change adsStatus.
 			if(ad != null)
 			{
 				ad.OnAdLoaded -= HandleLoadedBoot;
@@ -103,6 +103,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 				ad.OnAdFailedToLoad -= HandleLoadFailInterst;
 				ad.OnAdOpening -= HandleOpenedInterst;
 				ad.OnAdClosed -= HandleClosedInterst;
+				ad.Destroy();
 			}
 			
 			var unitId = isBoot?adUnitIds.bootAd:adUnitIds.interstitialAd;
@@ -270,6 +271,11 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 				yield break;
 			}
 			
+			//Set that we are now preloading and wait until the status changes
+			//The event handlers will change the status on ad status change callbacks
+			
+			adsStatus[adType] = Ads.AdStatus.Preloading;
+
 			//Fire off the request depending on the type of
 			//ad we are loading
 			
@@ -291,19 +297,14 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 				observer.OnCompleted();
 				yield break;
 			}
-			
-			//Set that we are now preloading and wait until the status changes
-			//The event handlers will change the status on ad status change callbacks
-			
-			adsStatus[adType] = Ads.AdStatus.Preloading;
 
 			var timeout = settings.fallbackTimeout;
-			// The countdown uses Time.deltaTime, which is scaled time. With the default 10 seconds
-			// at 60 fps this is about 600 frames, and with Time.timeScale at 0 it never runs down.
+			// The countdown uses Time.unscaledDeltaTime, so it runs down while Time.timeScale is 0.
+			// With the default 10 seconds at 60 fps this is about 600 frames.
 			while (adsStatus[adType] == Ads.AdStatus.Preloading)
 			{
 				yield return null;
-				timeout -= Time.deltaTime;
+				timeout -= Time.unscaledDeltaTime;
 				if (timeout <= 0)
 				{
 					// Marking Failed on timeout lets the next LoadAd send a fresh request instead
@@ -367,7 +368,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 				while (adsStatus[adType] == Ads.AdStatus.Preloading)
 				{
 					yield return null;
-					timeout -= Time.deltaTime;
+					timeout -= Time.unscaledDeltaTime;
 					if (timeout <= 0)
 					{
 						Debug.LogWarningFormat("Ad show {0} - timed out",adType);
@@ -414,7 +415,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 					while (!adBoot.IsLoaded() && timeout > 0)
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 					
 					if (adBoot.IsLoaded())
@@ -429,7 +430,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 					while (!adInterstitial.IsLoaded() && timeout > 0)
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 					
 					if (adInterstitial.IsLoaded())
@@ -444,7 +445,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 					while (!RewardBasedVideoAd.Instance.IsLoaded() && timeout > 0)
 					{
 						yield return null;
-						timeout -= Time.deltaTime;
+						timeout -= Time.unscaledDeltaTime;
 					}
 					
 					if (RewardBasedVideoAd.Instance.IsLoaded())
@@ -489,7 +490,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 					while (rewardWait > 0 && !didReward)
 					{
 						yield return null;
-						rewardWait -= Time.deltaTime;
+						rewardWait -= Time.unscaledDeltaTime;
 					}	
 				}
 				

@@ -33,7 +33,7 @@ namespace Brinonor.OilHunt2.Ads.AdMob
 		{
 			get
 			{
-				return AdIdAndroid;
+				return Application.platform == RuntimePlatform.IPhonePlayer ? AdIdIOS : AdIdAndroid;
 			}
 		}
 

@@ -41,6 +41,7 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
 
             string AdinCubeKey = settings.AdinCubeKey;
             AdinCube.SetAndroidAppKey(AdinCubeKey);
+            AdinCube.SetIOSAppKey(AdinCubeKey);
 
             AdinCubeInterstitialEventManager.OnAdCached += HandleInterstitialCached;
             AdinCubeInterstitialEventManager.OnAdHidden += HandleInterstitialClosed;
@@ -140,9 +141,16 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
                 observer.OnCompleted();
                 yield break;
             }
+			adStatus[adType] = Brinonor.OilHunt2.Ads.AdStatus.Preloading;
 			switch (adType)
 			{
 				case AdType.BootAd:
+					if (bootAd != null)
+					{
+						bootAd.OnAdLoaded -= HandleBootCached;
+						bootAd.OnAdClosed -= HandleBootClosed;
+						bootAd.Destroy();
+					}
 					bootAd = new InterstitialAd(settings.BootAd);
 					bootAd.OnAdLoaded += HandleBootCached;
 					bootAd.OnAdClosed += HandleBootClosed;
@@ -162,7 +170,6 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
 			}
 
 			float timeout = settings.loadTimeout;
-			adStatus[adType] = Brinonor.OilHunt2.Ads.AdStatus.Preloading;
 			while (timeout > 0 && adStatus[adType] == Brinonor.OilHunt2.Ads.AdStatus.Preloading)
 			{
 				yield return null;

@@ -17,16 +17,18 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
         public float loadTimeout = 20f;
         public float showTimeout = 40f;
 
+        private KeyIds Ids { get { return Application.platform == RuntimePlatform.IPhonePlayer ? idsIOS : idsAndroid; } }
+
         public string AdinCubeKey { get
             {
-                string result = idsAndroid.adinCubeKey;
+                string result = Ids.adinCubeKey;
                 return result;
             } }
         public string AdMobKey
         {
             get
             {
-                string result = idsAndroid.adMobKey;
+                string result = Ids.adMobKey;
                 return result;
             }
         }
@@ -34,7 +36,7 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
         {
             get
             {
-                string result = idsAndroid.bootAd;
+                string result = Ids.bootAd;
                 return result;
             }
         }
