@@ -45,7 +45,8 @@ namespace Tests
 		[Fact]
 		public void AudioPlayerPoolsLoopsFadesAndHandsMasterAudioItsSound()
 		{
-			AudioPlayer player = Make<AudioPlayer>(null, "clips", new[] { new AudioPlayer.ClipData { clip = new AudioClip { length = 0.5f } } }, "poolSize", 2);
+			AudioPlayer.ClipData[] clips = new[] { new AudioPlayer.ClipData { clip = new AudioClip { length = 0.5f } } };
+			AudioPlayer player = Make<AudioPlayer>(null, "clips", clips, "poolSize", 2);
 			// The source plays on awake; Play(3) takes the other pooled one, and the third request finds none free.
 			player.Play(3);
 			player.Play();
@@ -63,8 +64,16 @@ namespace Tests
 			player.Stop();
 			Frames(8);
 			Assert.True(sources[0].isPlaying && sources[0].volume < 1f);
+			player.Stop(); // again while it fades: the volume still comes back
 			Frames(10);
 			Assert.True(!sources[0].isPlaying && sources[0].volume == 1f);
+
+			// Solo with a looping source: the clip's end plays it again.
+			AudioSource looping = new GameObject("Looping", typeof(AudioSource)).GetComponent<AudioSource>();
+			looping.loop = true;
+			Make<AudioPlayer>(null, "source", looping, "clips", clips, "mode", AudioPlayer.PlayMode.Solo).Play();
+			Frames(45);
+			Assert.True(looping.isPlaying);
 
 			Make<AudioPlayer>(null, "masterAudioSound", "Drill").Play();
 			Assert.Equal(new[] { "Drill" }, MasterAudio.Played);
@@ -86,6 +95,8 @@ namespace Tests
 			Assert.Equal(Color.white, renderers[1].material.GetColor("_Color"));
 			Assert.Equal(0.5f, renderers[1].material.GetVector("_Settings").x);
 			Assert.IsType<RenderTexture>(renderers[1].propertyBlock.GetTexture("_MainTex"));
+			Frames(1);
+			Assert.NotSame(renderers[0].propertyBlock.GetTexture("_MainTex"), renderers[1].propertyBlock.GetTexture("_MainTex"));
 
 			effect.enabled = false;
 			Assert.All(renderers, r => Assert.True(r == null));

@@ -141,6 +141,8 @@ namespace Tests
 			}
 			Assert.Equal("StartMenu", SceneManager.GetActiveScene().name);
 			Assert.Equal(0, app.PlayerData.levelsWon.Value);
+			Frames(2); // the entrance after a loss, with no level won, keeps the gauge empty
+			Assert.Equal(0f, "World/Oil Gauge".FindByScenePath().GetComponent<SpriteFill>().FillAmount);
 		}
 
 		[Fact]

@@ -126,6 +126,7 @@ namespace Tests
 		[Fact]
 		public void EscapeClosesTheLastOpenedPanelFirst()
 		{
+			new SaveManager().SetValue("TutorialComplete", true);
 			Boot();
 			Click("Canvas/Buttons/Settings");
 			Click("Canvas/Buttons/Store");
@@ -138,6 +139,15 @@ namespace Tests
 			Input.PressKey(KeyCode.Escape);
 			Frames(1);
 			Assert.False("Canvas/Settings".FindByScenePath().activeSelf);
+
+			// Settings closed by its button under the Store: Escape still reaches the Store.
+			Click("Canvas/Buttons/Settings");
+			Click("Canvas/Buttons/Store");
+			Frames(30);
+			Click("Canvas/Settings/Close");
+			Input.PressKey(KeyCode.Escape);
+			Frames(30);
+			Assert.False("Canvas/Store".FindByScenePath().activeSelf);
 		}
 	}
 }

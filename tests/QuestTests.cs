@@ -93,6 +93,12 @@ namespace Tests
 			// The platform lists no such achievement: the report is tried reportRetryLimit more times.
 			Assert.Contains("Try: 3, Id: achievement_harbour", log.ToString());
 			Assert.DoesNotContain("Try: 4", log.ToString());
+
+			// Back on the menu with no quest update to step through: the completed view at once.
+			SceneManager.LoadScene("StartMenu");
+			Frames(2);
+			Assert.True("Canvas/Quests/Complete".FindByScenePath().activeSelf);
+			Assert.False("Canvas/Quests/In Progress".FindByScenePath().activeSelf);
 		}
 
 		[Fact]

@@ -148,6 +148,12 @@ namespace DG.Tweening
 			return new TweenerCore<Vector3>(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e, (a, b) => a + b) { target = target };
 		}
 
+		// Kills the tweens made on that target.
+		public static void DOKill(this Component target)
+		{
+			DOTween.Kill(target);
+		}
+
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
 			return Vector(target, () => target.position, v => target.position = v, endValue, duration);

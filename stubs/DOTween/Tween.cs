@@ -33,6 +33,13 @@ namespace DG.Tweening
 			tweens.Add(t);
 		}
 
+		internal static void Kill(UnityEngine.Object target)
+		{
+			foreach (var t in tweens)
+				if ((object)t.target == target)
+					t.killed = true;
+		}
+
 		public static Sequence Sequence()
 		{
 			return new Sequence();

@@ -660,6 +660,8 @@ namespace Brinonor.OilHunt2
 
 			if (duration < float.Epsilon)
 			{
+				// A timed fade still running would go on writing the alpha.
+				imgFader.DOKill();
 				imgFader.color = new Color(0.0f, 0.0f, 0.0f, alpha);
 
 				if (onComplete != null)
@@ -701,6 +703,8 @@ namespace Brinonor.OilHunt2
 
 			if (duration < float.Epsilon)
 			{
+				// A timed fade still running would go on writing the alpha.
+				imgFader.DOKill();
 				imgFader.color = new Color(0.0f, 0.0f, 0.0f, alpha);
 			}
 			else

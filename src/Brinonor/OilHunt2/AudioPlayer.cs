@@ -184,7 +184,8 @@ namespace Brinonor.OilHunt2 {
                 // The template is skipped because it is the source of the values.
                 if (status.Source == source) continue;
 
-                status.Source.volume = source.volume;
+                // A source fading out after Stop keeps the fade's volume.
+                if (status.LoopCount != 0) status.Source.volume = source.volume;
                 status.Source.pitch = source.pitch;
                 status.Source.panStereo = source.panStereo;
                 status.Source.spatialBlend = source.spatialBlend;
@@ -250,6 +251,9 @@ namespace Brinonor.OilHunt2 {
             // Setting LoopCount to 0 makes the stop handler return the source to the pool rather
             // than replay it.
             for (int i = 0; i < playing.Count; i += 1) {
+                // A source still fading out from an earlier Stop keeps that fade and its restore
+                // volume.
+                if (fade.fade && playing[i].LoopCount == 0) continue;
                 playing[i].LoopCount = 0;
 
                 if (!fade.fade) {
@@ -309,9 +313,9 @@ namespace Brinonor.OilHunt2 {
                     if (sequentialIdx >= clips.Length) sequentialIdx = 0;
                     break;
                 case PlayMode.Solo:
-                    // Solo ignores new requests while anything is playing; the dequeued status is
-                    // not re-queued here.
-                    if (playing.Count > 0) return;
+                    // Solo ignores new requests while another source is playing; the dequeued
+                    // status is not re-queued here. Its own replay goes on.
+                    if (playing.Count > 0 && !playing.Contains(status)) return;
                     break;
                 default: break;
             }

@@ -755,12 +755,13 @@ namespace Brinonor.OilHunt2
 					float oilScale = settings.party.floodFillRatio / cave.OriginalOilLevel;
 					oilScale = Mathf.Max(oilScale, 1);
 					float finalAmount = cave.OriginalOilAmount * oilScale;
+					float finalLevel = cave.OriginalOilLevel * oilScale;
 
 					// If the cave already holds more than finalAmount, this duration comes out
 					// negative.
 					float oilDuration = (finalAmount - cave.Amount) / settings.caves.oilRestoreRate;
-					cave.SetOilAmountLevel(finalAmount, settings.party.floodFillRatio);
-					cave.View.AnimateOilLevel(caveCenter, settings.party.floodFillRatio, oilDuration, settings.caves);
+					cave.SetOilAmountLevel(finalAmount, finalLevel);
+					cave.View.AnimateOilLevel(caveCenter, finalLevel, oilDuration, settings.caves);
 				}
 			}
 

@@ -198,6 +198,10 @@ namespace Brinonor.OilHunt2
 					{
 						DestroyImmediate(lr.renderer.gameObject);
 					}
+					if (lr.texture != null)
+					{
+						RenderTexture.ReleaseTemporary(lr.texture);
+					}
 				}
 
 				layerRenders = null;
@@ -250,9 +254,11 @@ namespace Brinonor.OilHunt2
 
 				lr.renderer.transform.position = center;
 
-				// The texture is released straight after being put in the property block. This
-				// relies on the renderer drawing it before the pool hands it out again.
-				RenderTexture target = RenderTexture.GetTemporary(renderWidth, renderHeight, 0);
+				// Each layer keeps its texture until its next render, so the next layer's request
+				// cannot be handed the same one.
+				if (lr.texture != null)
+					RenderTexture.ReleaseTemporary(lr.texture);
+				RenderTexture target = lr.texture = RenderTexture.GetTemporary(renderWidth, renderHeight, 0);
 				camEffect.targetTexture = target;
 				camEffect.cullingMask = lay.cullingMask;
 				camEffect.Render();
@@ -262,13 +268,13 @@ namespace Brinonor.OilHunt2
 				lr.renderer.SetPropertyBlock(mat);
 
 				camEffect.targetTexture = null;
-				RenderTexture.ReleaseTemporary(target);
 			}
 		}
 
 		protected class LayerRender
 		{
 			public MeshRenderer renderer;
+			public RenderTexture texture;
 		}
 
 		[System.Serializable]

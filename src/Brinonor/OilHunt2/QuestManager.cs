@@ -130,8 +130,8 @@ namespace Brinonor.OilHunt2
 				// Levels won inside this quest's own span; with requirement 8, count 5 and level 6
 				// this gives 1.
 				questInfo.playerCount = playerLevel - (questInfo.levelRequirement - questInfo.levelCount);
-				// Clamp keeps earlier quests at count+1 and later ones at 0.
-				questInfo.playerCount = Mathf.Clamp(questInfo.playerCount, 0, questInfo.levelCount+1);
+				// Clamp keeps earlier quests at their count and later ones at 0.
+				questInfo.playerCount = Mathf.Clamp(questInfo.playerCount, 0, questInfo.levelCount);
 
 				// Only the first incomplete quest becomes NextQuest; when all are complete
 				// NextQuest keeps its old value.

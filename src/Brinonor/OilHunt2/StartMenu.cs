@@ -317,7 +317,9 @@ namespace Brinonor.OilHunt2
 			var appManager = AppManager.Instance;
 			appManager.Fade(1f, 0f);
 			appManager.Fade(0f);
-			oilFill.FillAmount = winFill;
+			// With no level won the gauge stays as InitMenu emptied it.
+			if (appManager.PlayerData.levelsWon.Value > 0)
+				oilFill.FillAmount = winFill;
 
 			bool didPlayerLose = appManager.GetParameter<bool>("DidPlayerLose");
 			bool win = !didPlayerLose;

@@ -27,8 +27,14 @@ namespace Brinonor.OilHunt2
 
     private void OnDisable()
     {
-      // Pops whatever is on top, so buttons must be disabled in reverse order of enabling.
-      UIBackButton.stack.Pop();
+      // Removes this button wherever it stands, so buttons may be disabled in any order.
+      UIBackButton[] buttons = UIBackButton.stack.ToArray();
+      UIBackButton.stack.Clear();
+      for (int index = buttons.Length - 1; index >= 0; --index)
+      {
+        if ((Object) buttons[index] != (Object) this)
+          UIBackButton.stack.Push(buttons[index]);
+      }
     }
 
     protected void Execute()

@@ -42,14 +42,15 @@ namespace Brinonor.OilHunt2
 
 		private void InvokeButton(bool btnValue)
 		{
-			if (this.buttonAction != null)
-			{
-				this.buttonAction(btnValue);	
-			}
-			// Cleared after invoking, so a second button press before the panel hides does
-			// nothing.
+			Action<bool> action = this.buttonAction;
+			// Cleared and hidden before invoking, so a second button press before the panel hides
+			// does nothing, and a callback may show a follow-up modal.
 			this.buttonAction = null;
 			ShowPanel(false);
+			if (action != null)
+			{
+				action(btnValue);	
+			}
 		}
 	}
 }

@@ -47,6 +47,9 @@ namespace Brinonor.OilHunt2
                 {
                     gameObject.SetActive(show);
                 }
+                if (!show)
+                    return;
+
                 if (stack.Count == 0 || stack.Peek() != this)
                     stack.Push(this);
 
@@ -60,8 +63,12 @@ namespace Brinonor.OilHunt2
         {
             Focus(false);
 
-            if (stack.Count > 0)
-                stack.Pop();
+            // Removes this panel wherever it stands; a panel that was never shown has no entry.
+            UIPanel[] panels = stack.ToArray();
+            stack.Clear();
+            for (int i = panels.Length - 1; i >= 0; i--)
+                if (panels[i] != this)
+                    stack.Push(panels[i]);
 
             if (stack.Count > 0)
                 stack.Peek().Focus(true);

@@ -55,6 +55,7 @@ namespace Brinonor.OilHunt2
 		private bool animationComplete;
 		private bool allQuestsComplete;
 		private bool showQuestUpdate;
+		private IDisposable fxWatch;
  
 		public void HidePanel()
 		{
@@ -64,9 +65,11 @@ namespace Brinonor.OilHunt2
 		public void QuestUpdate(QuestManager quests)
 		{
 			animationComplete = false;
+			data.Clear();
 			if(fxWin != null){
 				fxWin.gameObject.SetActive(false);
-				fxWin.ObserveEveryValueChanged (ps => ps.particleCount)
+				if(fxWatch != null) { fxWatch.Dispose(); }
+				fxWatch = fxWin.ObserveEveryValueChanged (ps => ps.particleCount)
 	             .TakeUntilDestroy (this)
 	             .Subscribe (b =>{
 						if(b == 0 && !fxWin.isEmitting){
@@ -130,6 +133,7 @@ namespace Brinonor.OilHunt2
 			{
 				if(labelMissionCount != null) { labelMissionCount.text = displayData.questNumber.ToString(); }
 				imageProgress.fillAmount = progress;
+				if(atEndQuest) { ShowQuestsComplete(); }
 				return;
 			}
 			else

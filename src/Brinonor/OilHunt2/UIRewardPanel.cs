@@ -28,12 +28,14 @@ namespace Brinonor.OilHunt2
 		public override void ShowPanel(bool show)
 		{
 			base.ShowPanel(show);
-			// The callback is cleared after running, so hiding again does not repeat it.
+			// The callback is cleared before running, so hiding again does not repeat it and a
+			// callback that shows another reward keeps that reward's callback.
 			if (!show)
 				if (closeCallback != null)
 				{
-					closeCallback();
+					Action callback = closeCallback;
 					closeCallback = null;
+					callback();
 				}
 		}
 	}

@@ -12,6 +12,7 @@ namespace UnityToolbag.Anim
 
 		bool doUpdate = false;
 		float delayCounter = 0.0f;
+		float resumeSpeed = 1.0f;
 
 		public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
@@ -23,7 +24,8 @@ namespace UnityToolbag.Anim
 				doUpdate = true;
 
 				// Zero speed freezes the whole animator, not just this state, until the delay runs
-				// out.
+				// out; then its speed from before comes back.
+				resumeSpeed = animator.speed;
 				animator.speed = 0.0f;
 			}
 		}
@@ -41,7 +43,7 @@ namespace UnityToolbag.Anim
 
 			if (delayCounter <= float.Epsilon)
 			{
-				animator.speed = 1.0f;
+				animator.speed = resumeSpeed;
 
 				doUpdate = false;
 			}

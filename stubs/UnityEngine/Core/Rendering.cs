@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (renderers, meshes, materials, textures, sprites, particles, 2D physics,
-// animator), not the real engine: blank objects that keep what is set on them.
+// animator), not the real engine: blank objects that keep what is set on them; released temporary
+// render textures are handed out again.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -119,17 +120,32 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
+		// Released temporary textures, handed out again to a request of the same size.
+		static readonly List<RenderTexture> released = new List<RenderTexture>();
+		readonly int width, height, depth;
+
+		static RenderTexture()
+		{
+			EngineLoop.OnReset += released.Clear;
+		}
+
 		public RenderTexture(int width, int height, int depth)
 		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
 		}
 
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
 		{
-			return new RenderTexture(width, height, depthBuffer);
+			RenderTexture texture = released.Find(t => t.width == width && t.height == height && t.depth == depthBuffer);
+			released.Remove(texture);
+			return texture ?? new RenderTexture(width, height, depthBuffer);
 		}
 
 		public static void ReleaseTemporary(RenderTexture temp)
 		{
+			released.Add(temp);
 		}
 	}
 

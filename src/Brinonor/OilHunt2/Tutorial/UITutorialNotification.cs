@@ -36,8 +36,9 @@ namespace Brinonor.OilHunt2.Tutorial
       base.ShowPanel(show);
       if (show)
         return;
-      // The reference is cleared on hide so that later calls do not dispose a timer that has
-      // already fired.
+      // A pending hide is cancelled and cleared on hide, so it cannot close a later notification.
+      if (this.hideNotfications != null)
+        this.hideNotfications.Dispose();
       this.hideNotfications = (IDisposable) null;
     }
 
