@@ -14,7 +14,7 @@ namespace DarkTonic.MasterAudio
 			EngineLoop.OnReset += () => Played.Clear();
 		}
 
-		public static void PlaySound(string sType, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f, string variationName = null, bool isChainLoop = false, bool isSingleSubscribedPlay = false)
+		public static void PlaySound(string sType)
 		{
 			Played.Add(sType);
 		}

@@ -17,7 +17,7 @@ namespace Brinonor.OilHunt2
 
     private void Start()
     {
-      this.target = ((Component) this).GetComponent<Button>();
+      this.target = GetComponent<Button>();
     }
 
     private void OnEnable()
@@ -32,7 +32,7 @@ namespace Brinonor.OilHunt2
       UIBackButton.stack.Clear();
       for (int index = buttons.Length - 1; index >= 0; --index)
       {
-        if ((Object) buttons[index] != (Object) this)
+        if (buttons[index] != this)
           UIBackButton.stack.Push(buttons[index]);
       }
     }
@@ -42,9 +42,9 @@ namespace Brinonor.OilHunt2
       // Runs its own action first, then the button's click.
       if (this.action != null)
         this.action.Invoke();
-      if (!((Object) this.target != (Object) null))
+      if (this.target == null)
         return;
-      ((UnityEvent) this.target.onClick).Invoke();
+      this.target.onClick.Invoke();
     }
 
     private void Update()

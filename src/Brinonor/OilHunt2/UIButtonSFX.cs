@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Brinonor.OilHunt2
@@ -15,15 +14,15 @@ namespace Brinonor.OilHunt2
     /// </summary>
     private void Start()
     {
-      Button component = ((Component) this).GetComponent<Button>();
-      if ((Object) component == (Object) null)
+      Button button = GetComponent<Button>();
+      if (button == null)
         return;
-      ((UnityEvent) component.onClick).AddListener(new UnityEngine.Events.UnityAction(this.HandleOnClick));
+      button.onClick.AddListener(this.HandleOnClick);
     }
 
     private void HandleOnClick()
     {
-      MasterAudio.PlaySound(this.sound, 1f, new float?(), 0.0f, (string) null, false, false);
+      MasterAudio.PlaySound(this.sound);
     }
   }
 }

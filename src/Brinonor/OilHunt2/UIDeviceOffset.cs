@@ -10,10 +10,10 @@ namespace Brinonor.OilHunt2
     protected RectTransform rect;
     [Reorderable]
     [SerializeField]
-    protected UIDeviceOffset.DeviceOffsetIOS[] offsetsIOS;
+    protected DeviceOffsetIOS[] offsetsIOS;
     [Reorderable("Device", true, true)]
     [SerializeField]
-    protected UIDeviceOffset.DeviceOffsetAndroid[] offsetsAndroid;
+    protected DeviceOffsetAndroid[] offsetsAndroid;
     /// <summary>
     /// Captured in Awake. Offsets are added to this value, so they never accumulate.
     /// </summary>
@@ -21,15 +21,15 @@ namespace Brinonor.OilHunt2
 
     private void Reset()
     {
-      this.rect = ((Component) this).GetComponent<RectTransform>();
+      this.rect = GetComponent<RectTransform>();
     }
 
     private void Awake()
     {
-      if ((UnityEngine.Object) this.rect == (UnityEngine.Object) null)
-        this.rect = ((Component) this).GetComponent<RectTransform>();
+      if (this.rect == null)
+        this.rect = GetComponent<RectTransform>();
       // Without a RectTransform the component disables itself.
-      if ((UnityEngine.Object) this.rect == (UnityEngine.Object) null)
+      if (this.rect == null)
         this.enabled = false;
       else
         this.originalPosition = this.rect.anchoredPosition;
@@ -43,11 +43,11 @@ namespace Brinonor.OilHunt2
         return;
       // Only the Android list is consulted. The first exact model-name match wins, and the iOS
       // list is never read here.
-      foreach (UIDeviceOffset.DeviceOffsetAndroid offsetsAndroid in this.offsetsAndroid)
+      foreach (DeviceOffsetAndroid device in this.offsetsAndroid)
       {
-        if (offsetsAndroid.deviceName.Equals(deviceModel))
+        if (device.deviceName.Equals(deviceModel))
         {
-          this.ApplyOffset(offsetsAndroid.offset);
+          this.ApplyOffset(device.offset);
           break;
         }
       }
@@ -55,7 +55,7 @@ namespace Brinonor.OilHunt2
 
     private void ApplyOffset(Vector2 offset)
     {
-      if ((UnityEngine.Object) this.rect == (UnityEngine.Object) null)
+      if (this.rect == null)
         return;
       // Example: original (0, -40) with offset (0, -30) gives (0, -70).
       this.rect.anchoredPosition = this.originalPosition + offset;

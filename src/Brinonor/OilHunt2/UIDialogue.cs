@@ -33,13 +33,13 @@ namespace Brinonor.OilHunt2
     {
       get
       {
-        return ((TMP_Text) this.labelDialogue).text;
+        return this.labelDialogue.text;
       }
     }
 
     protected override void Setup()
     {
-      this.GO = ((Component) this).gameObject;
+      this.GO = this.gameObject;
       // The bubble keeps its horizontal edges from the prefab, so only the vertical edges move.
       this.xOffsets = new Vector2(this.tBubble.offsetMin.x, this.tBubble.offsetMax.x);
       this.tailHeight = this.tTail.sizeDelta.y;
@@ -49,11 +49,10 @@ namespace Brinonor.OilHunt2
     public void SetDialogue(string text, Vector2 viewportPos)
     {
       // SetDialogue must run before SetPosition, which scales by the size stored here.
-      this.canvasSize = ((Component) this.canvas).GetComponent<RectTransform>().sizeDelta;
+      this.canvasSize = this.canvas.GetComponent<RectTransform>().sizeDelta;
       // Text wraps at the canvas width minus 200, and the measured height sizes the bubble.
-      Vector2 preferredValues = ((TMP_Text) this.labelDialogue).GetPreferredValues(text, this.canvasSize.x - 200f, 0.0f);
-      this.textHeight = preferredValues.y;
-      ((TMP_Text) this.labelDialogue).text = text;
+      this.textHeight = this.labelDialogue.GetPreferredValues(text, this.canvasSize.x - 200f, 0.0f).y;
+      this.labelDialogue.text = text;
       this.SetPosition(viewportPos);
     }
 
@@ -65,10 +64,10 @@ namespace Brinonor.OilHunt2
       this.tTailShadow.anchoredPosition = viewportPos + this.shadowOffset;
       // Example: a canvas 1920 high, viewport y 0.5, tail 40, labelYMin 80 puts the bottom at
       // 1080. With text 120 and labelYOffset 80, the top sits at 1280.
-      Vector2 vector2_1 = new Vector2(this.xOffsets.x, viewportPos.y + this.tailHeight + this.labelYMin);
-      Vector2 vector2_2 = new Vector2(this.xOffsets.y, vector2_1.y + this.textHeight + this.labelYOffset);
-      this.tBubble.offsetMin = vector2_1;
-      this.tBubble.offsetMax = vector2_2;
+      Vector2 offsetMin = new Vector2(this.xOffsets.x, viewportPos.y + this.tailHeight + this.labelYMin);
+      Vector2 offsetMax = new Vector2(this.xOffsets.y, offsetMin.y + this.textHeight + this.labelYOffset);
+      this.tBubble.offsetMin = offsetMin;
+      this.tBubble.offsetMax = offsetMax;
     }
   }
 }

@@ -3,7 +3,6 @@ using System;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Brinonor.OilHunt2
@@ -75,19 +74,19 @@ namespace Brinonor.OilHunt2
     {
       // Pointer down plays the pressed loop and pointer up returns to idle or attention. Both
       // subscriptions end when the object is destroyed.
-      this.button.OnPointerDownAsObservable().TakeUntilDestroy((Component) this).Subscribe<PointerEventData>((Action<PointerEventData>) (data => this.HandleButtonUp(false)));
-      this.button.OnPointerUpAsObservable().TakeUntilDestroy((Component) this).Subscribe<PointerEventData>((Action<PointerEventData>) (data => this.HandleButtonUp(true)));
+      this.button.OnPointerDownAsObservable().TakeUntilDestroy(this).Subscribe(data => this.HandleButtonUp(false));
+      this.button.OnPointerUpAsObservable().TakeUntilDestroy(this).Subscribe(data => this.HandleButtonUp(true));
       // The starting state comes from the serialized isShowing, and a hidden button starts
       // inactive.
       this.graphic.AnimationState.SetAnimation(0, this.isShowing ? this.animIdle : this.animHidden, true);
       this.gameObject.SetActive(this.isShowing);
-      Debug.LogFormat("Button Start: {0}", (object) ((Component) this.transform.parent).name);
+      Debug.LogFormat("Button Start: {0}", this.transform.parent.name);
     }
 
     private void HandleButtonUp(bool isUp)
     {
       // Presses animate when no CaveRunUI is assigned or when its buttons are showing.
-      if (!((UnityEngine.Object) this.CaveRunUI != (UnityEngine.Object) null) || this.CaveRunUI.ButtonsShowing)
+      if (this.CaveRunUI == null || this.CaveRunUI.ButtonsShowing)
       {
         if (!isUp)
         {
@@ -125,7 +124,7 @@ namespace Brinonor.OilHunt2
         this.graphic.AnimationState.AddAnimation(0, this.animHidden, true, 0.0f);
         // Deactivates after hideTime, 0.167 s by default. The reference is cleared on completion
         // so a later Show does not dispose a finished timer.
-        this.hideTimer = Observable.Timer(TimeSpan.FromSeconds((double) this.hideTime)).TakeUntilDestroy((Component) this).DoOnCompleted((Action) (() => this.hideTimer = (IDisposable) null)).Subscribe<long>((Action<long>) (l => this.gameObject.SetActive(false)));
+        this.hideTimer = Observable.Timer(TimeSpan.FromSeconds(this.hideTime)).TakeUntilDestroy(this).DoOnCompleted(() => this.hideTimer = null).Subscribe(l => this.gameObject.SetActive(false));
       }
     }
   }

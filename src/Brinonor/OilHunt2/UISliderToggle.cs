@@ -2,7 +2,6 @@ using System;
 using TMPro;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityToolbag.TextSource;
 
@@ -42,25 +41,23 @@ namespace Brinonor.OilHunt2
       this.source = sourceProperty;
       // Subscribing already delivers the current value. The slider listener is added last, so
       // these initial updates do not write back or trigger a save.
-      sourceProperty.TakeUntilDestroy((Component) this).Subscribe<bool>(new Action<bool>(this.SetValue));
+      sourceProperty.TakeUntilDestroy(this).Subscribe(this.SetValue);
       this.SetValue(sourceProperty.Value);
-      ((UnityEvent<float>) this.slider.onValueChanged).AddListener(new UnityEngine.Events.UnityAction<float>(this.HandleValueChanged));
+      this.slider.onValueChanged.AddListener(this.HandleValueChanged);
     }
 
     private void HandleValueChanged(float sliderValue)
     {
-      int num = 1;
       // Values below 1 count as the zero end. Example: with zeroIsTrue false, 0 gives false and 1
       // gives true.
-      bool flag = (double) sliderValue < (double) num ? this.zeroIsTrue : !this.zeroIsTrue;
-      this.source.Value = flag;
+      this.source.Value = sliderValue < 1 ? this.zeroIsTrue : !this.zeroIsTrue;
       // Every change made through the slider saves the game data.
       AppManager.Instance.DataSave();
     }
 
     private void SetValue(bool state)
     {
-      int num = 0;
+      int sliderValue = 0;
       Sprite sprite = !state ? this.spriteOff : this.spriteOn;
       string textSourceId = !state ? this.textOff : this.textOn;
       string text = TextSource.Instance.GetText(textSourceId, textSourceId);
@@ -69,22 +66,22 @@ namespace Brinonor.OilHunt2
       switch (state)
       {
         case false:
-          num = !this.zeroIsTrue ? 0 : 1;
+          sliderValue = !this.zeroIsTrue ? 0 : 1;
           break;
         case true:
-          num = !this.zeroIsTrue ? 1 : 0;
+          sliderValue = !this.zeroIsTrue ? 1 : 0;
           break;
       }
-      if ((UnityEngine.Object) this.slider != (UnityEngine.Object) null)
-        this.slider.value = (float) num;
+      if (this.slider != null)
+        this.slider.value = sliderValue;
       // Each visual part is optional, and the handle keeps its sprite if none is set for this
       // state.
-      if ((UnityEngine.Object) this.handle != (UnityEngine.Object) null && (UnityEngine.Object) sprite != (UnityEngine.Object) null)
+      if (this.handle != null && sprite != null)
         this.handle.sprite = sprite;
-      if (!((UnityEngine.Object) this.label != (UnityEngine.Object) null))
+      if (this.label == null)
         return;
-      ((TMP_Text) this.label).text = text;
-      ((Graphic) this.label).color = color;
+      this.label.text = text;
+      this.label.color = color;
     }
   }
 }

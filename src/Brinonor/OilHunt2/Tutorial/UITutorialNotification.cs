@@ -39,7 +39,7 @@ namespace Brinonor.OilHunt2.Tutorial
       // A pending hide is cancelled and cleared on hide, so it cannot close a later notification.
       if (this.hideNotfications != null)
         this.hideNotfications.Dispose();
-      this.hideNotfications = (IDisposable) null;
+      this.hideNotfications = null;
     }
 
     public void ShowNotification(string text)
@@ -51,11 +51,11 @@ namespace Brinonor.OilHunt2.Tutorial
       this.WillHide = false;
       this.ShowPanel(true);
       this.imageStatus.sprite = this.notifEmpty;
-      ((Graphic) this.imageStatus).SetNativeSize();
-      ((TMP_Text) this.labelStatus).text = text;
-      ((Component) this.labelStatus).gameObject.SetActive(false);
+      this.imageStatus.SetNativeSize();
+      this.labelStatus.text = text;
+      this.labelStatus.gameObject.SetActive(false);
       // The label is re-enabled one frame after the sprite and text change.
-      Observable.TimerFrame(1).Subscribe<long>((Action<long>) (_ => ((Component) this.labelStatus).gameObject.SetActive(true)));
+      Observable.TimerFrame(1).Subscribe(_ => this.labelStatus.gameObject.SetActive(true));
     }
 
     public void MarkComplete(bool complete, float displayTime)
@@ -64,14 +64,13 @@ namespace Brinonor.OilHunt2.Tutorial
         this.hideNotfications.Dispose();
       this.WillHide = true;
       this.imageStatus.sprite = !complete ? this.notifIncomplete : this.notifDone;
-      ((Graphic) this.imageStatus).SetNativeSize();
-      MasterAudio.PlaySound(!complete ? this.incompleteSound : this.completeSound, 1f, new float?(), 0.0f, (string) null, false, false);
-      float num = displayTime;
+      this.imageStatus.SetNativeSize();
+      MasterAudio.PlaySound(!complete ? this.incompleteSound : this.completeSound);
       // Hiding starts early by the transition time so the panel is fully gone at displayTime.
       // Example: 3 s with a 0.5 s transition starts hiding at 2.5 s.
       if (this.animationSettings.Animate)
-        num -= this.animationSettings.TransitionTime;
-      this.hideNotfications = Observable.Timer(TimeSpan.FromSeconds((double) num)).Subscribe<long>((Action<long>) (_ => this.ShowPanel(false)));
+        displayTime -= this.animationSettings.TransitionTime;
+      this.hideNotfications = Observable.Timer(TimeSpan.FromSeconds(displayTime)).Subscribe(_ => this.ShowPanel(false));
     }
   }
 }
