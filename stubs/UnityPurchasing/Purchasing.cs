@@ -76,7 +76,7 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
 
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+		public static ConfigurationBuilder Instance(IPurchasingModule first)
 		{
 			return new ConfigurationBuilder();
 		}

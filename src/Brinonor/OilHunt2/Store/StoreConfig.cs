@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 using UnityToolbag;
 using TextSource = UnityToolbag.TextSource;
 
@@ -43,7 +42,7 @@ namespace Brinonor.OilHunt2.Store
       get
       {
         // Loaded on first access and cached. Stays null if no asset of that name exists.
-        if (StoreConfig._instance == (UnityEngine.Object) null)
+        if (StoreConfig._instance == null)
           StoreConfig._instance = Resources.Load<StoreConfig>("StoreConfig");
         return StoreConfig._instance;
       }
@@ -59,12 +58,12 @@ namespace Brinonor.OilHunt2.Store
         if (storeItem.id.Equals(id))
           return storeItem;
       }
-      return (StoreConfig.StoreItem) null;
+      return null;
     }
 
     public ConfigurationBuilder ToConfigurationBuilder()
     {
-      ConfigurationBuilder configurationBuilder = ConfigurationBuilder.Instance((IPurchasingModule) StandardPurchasingModule.Instance(), new IPurchasingModule[0]);
+      ConfigurationBuilder configurationBuilder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
       foreach (StoreConfig.StoreItem storeItem in this.catalogue)
       {
         // Entries without an id never reach the purchasing configuration.
@@ -73,15 +72,9 @@ namespace Brinonor.OilHunt2.Store
           // Each store-specific id is registered only when it is set.
           IDs storeIDs = new IDs();
           if (!string.IsNullOrEmpty(storeItem.idGoogle))
-            storeIDs.Add(storeItem.idGoogle, new string[1]
-            {
-              "GooglePlay"
-            });
+            storeIDs.Add(storeItem.idGoogle, "GooglePlay");
           if (!string.IsNullOrEmpty(storeItem.idApple))
-            storeIDs.Add(storeItem.idApple, new string[1]
-            {
-              "AppleAppStore"
-            });
+            storeIDs.Add(storeItem.idApple, "AppleAppStore");
           // The catalogue id is the product id Unity IAP reports back, and GetStoreItem matches on
           // it.
           configurationBuilder.AddProduct(storeItem.id, storeItem.productType, storeIDs);

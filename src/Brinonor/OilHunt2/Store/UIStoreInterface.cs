@@ -28,10 +28,10 @@ namespace Brinonor.OilHunt2.Store
     {
       foreach (GameObject hideObject in this.hideObjects)
       {
-        if (hideObject != (UnityEngine.Object) null)
+        if (hideObject != null)
           hideObject.SetActive(!isFocused);
       }
-      if (!(UITokenCounter.Instance != (UnityEngine.Object) null))
+      if (UITokenCounter.Instance == null)
         return;
       UITokenCounter.Instance.Show(isFocused);
     }
@@ -62,7 +62,7 @@ namespace Brinonor.OilHunt2.Store
       {
         if (this.closeCalback != null)
           this.closeCalback();
-        this.closeCalback = (Action) null;
+        this.closeCalback = null;
       }
     }
 
@@ -75,9 +75,8 @@ namespace Brinonor.OilHunt2.Store
         StoreConfig.StoreItem storeItem = instance.GetStoreItem(product.definition.id);
         if (storeItem.productType == ProductType.Consumable)
         {
-          UIStoreItem uiStoreItem = (UIStoreItem) null;
-          string id = storeItem.id;
-          switch (id)
+          UIStoreItem uiStoreItem = null;
+          switch (storeItem.id)
           {
             case "PackLarge":
               uiStoreItem = this.itemLarge;

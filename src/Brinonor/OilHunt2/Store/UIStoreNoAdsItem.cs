@@ -27,7 +27,7 @@ namespace Brinonor.OilHunt2.Store
       // stays enabled and no product is set.
       this.buttonPurchase.interactable = true;
       AppManager instance = AppManager.Instance;
-      if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+      if (instance == null)
         return;
       StoreManager store = instance.Store;
       if (!store.IsInitialized)
