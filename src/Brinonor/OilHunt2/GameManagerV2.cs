@@ -485,7 +485,7 @@ namespace Brinonor.OilHunt2
 		{
 			// Track 2 is kept for the fatten jiggle so it layers over movement. A new jiggle is
 			// only queued when none is playing.
-			int oilAnimTrack = 2;
+			int oilAnimTrack = PlayerCatcher.TRACK_FATTEN;
 			var cur = player.SpineSprite.AnimationState.GetCurrent(oilAnimTrack);
 			if (!player.IsAnimPlaying(oilAnimTrack, player.anims.fatten, cur))
 			{

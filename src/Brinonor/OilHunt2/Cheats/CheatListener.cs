@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using UniRx;
 using Brinonor.OilHunt2;
+using Brinonor.OilHunt2.Save;
 using UnityEngine.SceneManagement;
 
 namespace Brinonor.OilHunt2.Cheats {
@@ -142,7 +143,7 @@ namespace Brinonor.OilHunt2.Cheats {
 
         public void ClearPersistentSave() {
             // Deletes the persistent Easy Save 2 file by name.
-            ES2.Delete("com.brinonor.oilhunt2.persistent.sav");
+            ES2.Delete(EasySaveAdapter.persistentFile);
         }
 
         public void DebugGameEnd(bool didLose) {

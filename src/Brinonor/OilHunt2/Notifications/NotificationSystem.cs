@@ -92,7 +92,7 @@ namespace Brinonor.OilHunt2.Notifications
             Manager instance = Manager.Instance;
             if (instance == null)
                 return;
-            instance.CancelNotification(2);
+            instance.CancelNotification(notifId);
             instance.SetBadge(0);
             instance.SetNotificationsEnabled(false);
         }
@@ -162,9 +162,9 @@ namespace Brinonor.OilHunt2.Notifications
                     instance.SetNotificationsEnabled(true);
                     // Cancel first so the repeating reminder is replaced, not added as a second
                     // one.
-                    instance.CancelNotification(2);
+                    instance.CancelNotification(notifId);
                     int totalSeconds = (int)interval.TotalSeconds;
-                    instance.ScheduleNotificationRepeating(this.scheduledTime, totalSeconds, title, message, 2);
+                    instance.ScheduleNotificationRepeating(this.scheduledTime, totalSeconds, title, message, notifId);
                     Debug.LogFormat("Updating notification - time now: {3}, time: {1}, interval: {2}, message: {0}", message, this.scheduledTime, totalSeconds, DateTime.Now);
                 }
             }

@@ -19,27 +19,9 @@ namespace Brinonor.OilHunt2.Ads.Providers.AdinCubeProvider
 
         private KeyIds Ids { get { return Application.platform == RuntimePlatform.IPhonePlayer ? idsIOS : idsAndroid; } }
 
-        public string AdinCubeKey { get
-            {
-                string result = Ids.adinCubeKey;
-                return result;
-            } }
-        public string AdMobKey
-        {
-            get
-            {
-                string result = Ids.adMobKey;
-                return result;
-            }
-        }
-        public string BootAd
-        {
-            get
-            {
-                string result = Ids.bootAd;
-                return result;
-            }
-        }
+        public string AdinCubeKey { get { return Ids.adinCubeKey; } }
+        public string AdMobKey { get { return Ids.adMobKey; } }
+        public string BootAd { get { return Ids.bootAd; } }
 
     }
 }
