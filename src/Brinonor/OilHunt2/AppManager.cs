@@ -127,10 +127,10 @@ namespace Brinonor.OilHunt2
 			if (disableSystems)
 			{
 				// disable analytics
-				GameAnalytics special = GetComponent<GameAnalytics>();
-				if (special != null)
+				GameAnalytics gameAnalytics = GetComponent<GameAnalytics>();
+				if (gameAnalytics != null)
 				{
-					GameObject.Destroy(special);
+					GameObject.Destroy(gameAnalytics);
 				}
 
 				GA_SpecialEvents gaSpec = GetComponent<GA_SpecialEvents>();
@@ -194,9 +194,9 @@ namespace Brinonor.OilHunt2
 				return;
 			}
 
-			AppManager project = Resources.Load<AppManager>("App Manager");
+			AppManager prefab = Resources.Load<AppManager>("App Manager");
 
-			_instance = Instantiate(project);
+			_instance = Instantiate(prefab);
 
 			if (_instance == null)
 			{

@@ -117,7 +117,7 @@ namespace Brinonor.OilHunt2
             return Observable.FromCoroutine<bool>(WaitOffer);
         }
 
-        private IEnumerator WaitOffer(UniRx.IObserver<bool> observable)
+        private IEnumerator WaitOffer(UniRx.IObserver<bool> observer)
         {
             var appManager = AppManager.Instance;
             ShowPanel(true);
@@ -165,8 +165,8 @@ namespace Brinonor.OilHunt2
             // cannot change it.
             tapHandler.Dispose();
             buyHandler.Dispose();
-            observable.OnNext(didBuy);
-            observable.OnCompleted();
+            observer.OnNext(didBuy);
+            observer.OnCompleted();
         }
     }
 }

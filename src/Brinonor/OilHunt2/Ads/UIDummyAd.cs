@@ -21,7 +21,7 @@ namespace Brinonor.OilHunt2.Ads
         {
             return Observable.FromCoroutine<AdResult>(AdResponse);
         }
-        private IEnumerator AdResponse(IObserver<AdResult> observable)
+        private IEnumerator AdResponse(IObserver<AdResult> observer)
         {
             adClosed = false;
             ShowPanel(true);
@@ -29,8 +29,8 @@ namespace Brinonor.OilHunt2.Ads
             {
                 yield return null;
             }
-            observable.OnNext(result);
-            observable.OnCompleted();
+            observer.OnNext(result);
+            observer.OnCompleted();
             ShowPanel(false);            
         }
 
